@@ -1,0 +1,31 @@
+namespace BrilaTra.Views
+{
+    using System.Net.Http;
+    using System.Net.Http.Headers;
+    using CarouselView.FormsPlugin.Abstractions;
+    using Newtonsoft.Json;
+    using SilentiumApps.Xamarin.Base.Controls;
+    using BrilaTra.Models;
+    using BrilaTra.Models.Device;
+    using BrilaTra.Services;
+    using BrilaTra.ViewModels.Views;
+    using BrilaTra.Views;
+    using Xamarin.Forms;
+
+    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/DevotionalCarouselView.xaml")]
+    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class DevotionalCarouselView : ContentView
+    {
+        #region Constructor
+
+        public DevotionalCarouselView()
+        {
+            // Each instance creates its own view model, and every XAML binding resolves against
+            // it, including the OnChangePage and devotionals_emptydate indexers; Position writes
+            // page changes back to CarouselPositon.
+            this.BindingContext = new DevotionalCarouselViewModel();
+            this.InitializeComponent();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using SilentiumApps.Xamarin.Base.Base;
+using SilentiumApps.Xamarin.Base.Services;
+using BrilaTra.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrilaTra.Views.PopUpViews
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AuthorPopUp : ContentView
+    {
+        public AuthorPopUp(AuthorModel author)
+        {
+            InitializeComponent();
+
+            // The loader's IsLoading bindings resolve against this view model.
+            popup.BindingContext = new BookmarkPopUpViewModel();
+
+            var startTopMargin = 0f;
+
+            // Adds 20 to the top margin only when the device service reports an iPhone X style
+            // screen, so the close button and name stay clear of the notch; other devices keep the
+            // top at startTopMargin.
+            var hasBarSafeInset = BaseSingleton<DeviceService>.Instance.IsIphoneX();
+
+            var androidTopMargin = startTopMargin + 20;
+
+            // Only Android gets a bottom margin, 20 (startTopMargin + 20).
+            var bottomMargin = Device.RuntimePlatform == Device.Android ? androidTopMargin : startTopMargin;
+            
+            root.Margin = new Thickness(startTopMargin, startTopMargin + (hasBarSafeInset ? 20 : 0), startTopMargin, bottomMargin);
+
+            AuthorNameLabel.Text = author.Name;
+            AuthorDescriptionLabel.Text = author.FormattedBioText;
+        }
+
+        public void Show()
+        {
+            popup.Show(false);
+        }
+
+        private void OnCloseButtonTapped(object sender, EventArgs e)
+        {
+            popup.Close();
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using Android.Content;
+using BrilaTra.Library.Controls;
+using BrilaTra.Library.Extensions;
+using BrilaTra.Library.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Label = Xamarin.Forms.Label;
+using Color = Android.Graphics.Color;
+
+[assembly: ExportRenderer(typeof(LineSpacingLabel), typeof(BrilaTra.Droid.Renderers.CustomLineSpacingLabelRenderer))]
+namespace BrilaTra.Droid.Renderers
+{
+    /// <summary>
+    /// Applies the label's LineSpacing as a multiplier on Android text line height.
+    /// </summary>
+    public class CustomLineSpacingLabelRenderer : LabelRenderer
+    {
+        protected LineSpacingLabel LineSpacingLabel { get; private set; }
+
+        public CustomLineSpacingLabelRenderer(Context context) : base(context)
+        {
+
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
+        {
+            base.OnElementChanged(e);
+
+            // Only captured on the first attachment; a later element swap keeps the old reference.
+            if (e.OldElement == null)
+            {
+                LineSpacingLabel = (LineSpacingLabel)Element;
+            }
+
+            double lineSpacing = LineSpacingLabel.LineSpacing;
+            // Extra spacing 1 plus multiplier; e.g. LineSpacing 1.5 gives 1.5 times normal line
+            // height.
+            Control.SetLineSpacing((float)1, (float)lineSpacing);
+
+            // Re-measures so the new line height takes effect.
+            UpdateLayout();
+        }
+    }
+}
