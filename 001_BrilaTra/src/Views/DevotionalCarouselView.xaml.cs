@@ -6,14 +6,10 @@ namespace BrilaTra.Views
     using Newtonsoft.Json;
     using SilentiumApps.Xamarin.Base.Controls;
     using BrilaTra.Models;
-    using BrilaTra.Models.Device;
-    using BrilaTra.Services;
     using BrilaTra.ViewModels.Views;
     using BrilaTra.Views;
     using Xamarin.Forms;
 
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/DevotionalCarouselView.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class DevotionalCarouselView : ContentView
     {
         #region Constructor

@@ -1,7 +1,6 @@
 using SilentiumApps.Xamarin.Base.Base;
 using BrilaTra.Models;
 using BrilaTra.Views;
-using BrilaTra.Views.Interfaces;
 using Xamarin.Forms;
 
 namespace BrilaTra.Library.Navigation { 

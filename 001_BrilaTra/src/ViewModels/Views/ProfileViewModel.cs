@@ -5,7 +5,6 @@ using SilentiumApps.Xamarin.Base.Base;
 using SilentiumApps.Xamarin.Base.Support;
 using SilentiumApps.Xamarin.Base.Attributes;
 using SilentiumApps.Xamarin.Base.Interfaces;
-using SilentiumApps.Xamarin.Base.Models;
 using SilentiumApps.Xamarin.Base.Managers;
 using BrilaTra.Models;
 

@@ -10,7 +10,6 @@ using BrilaTra.Library.Support;
 using SilentiumApps.Xamarin.Base.Support;
 using Plugin.SimpleAudioPlayer;
 using SilentiumApps.Xamarin.Base.Base;
-using SilentiumApps.Xamarin.Base.Adapter.Storage;
 using SilentiumApps.Xamarin.Base.Interfaces;
 using BrilaTra.Resources;
 using SilentiumApps.Xamarin.Base.Managers;

@@ -1,0 +1,9 @@
+namespace BrilaTra.Library.Enums
+{
+    public enum SubscriptionInterval
+    {
+        Weekly,
+        Monthly,
+        Yearly
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrilaTra.Library.Interfaces
+{
+    public interface IApplicationService
+    {
+        void CloseApplication();
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using BrilaTra.Library.DataAccess;
+using BrilaTra.Library.Interfaces;
+
+namespace BrilaTra.Library.Support
+{
+    /// <summary>
+    /// Addresses, store products and data sources. The service's address is a setting: the
+    /// BRILATRA_SERVICE_URL environment variable, or ServiceUrl set by the host.
+    /// </summary>
+    public static class ConfigValues
+    {
+        public static string ServiceUrl { get; set; } = Environment.GetEnvironmentVariable("BRILATRA_SERVICE_URL") ?? "https://service.devotional.example";
+
+        /// <summary>
+        /// The remote log (Firebase's REST database); on the phone stand-in the service replacement.
+        /// </summary>
+        public static string FirebaseUrl { get; set; } = Environment.GetEnvironmentVariable("BRILATRA_FIREBASE_URL") ?? "https://devotional-log.firebaseio.com";
+
+        #region Web pages
+
+        /// <summary>
+        /// Exactly 20 characters: the sign-in pop-ups compare the first 25 characters of a redirect
+        /// with RedirectUrl + "?code" and take the code after the 26th.
+        /// </summary>
+        public const string RedirectUrl = "devotional://signin/";
+
+        public static string LoginUrl => ServiceUrl + "/login";
+        public static string RegistrationUrl => ServiceUrl + "/register";
+        public static string HelpUrl => ServiceUrl + "/help";
+        public static string AboutUrl => ServiceUrl + "/about";
+        public static string PrivacyPolicyUrl => ServiceUrl + "/privacy";
+        public static string TermOfUseUrl => ServiceUrl + "/terms";
+        public static string TermsOfServiceUrl => ServiceUrl + "/terms";
+        public static string RestorePurchasesUrl => ServiceUrl + "/restore-purchases";
+        public static string BlogPostAuthor => ServiceUrl + "/blog_posts/{0}";
+        public static string WebServicesShareDevotions => ServiceUrl + "/devotions/{0}";
+        public const string Number = "tel:+15550100100";
+
+        #endregion
+
+        #region Store
+
+        public const string SubscriptionMonthlyGoogleId = "devotional.subscription.monthly";
+        public const string SubscriptionYearlyGoogleId = "devotional.subscription.yearly";
+        public const string SubscriptionMonthlyAppleId = "devotional.subscription.monthly.ios";
+        public const string SubscriptionYearlyAppleId = "devotional.subscription.yearly.ios";
+        public const string DeveloperPayloadMonthlyGoogle = "devotional-monthly-android";
+        public const string DeveloperPayloadYearlyGoogle = "devotional-yearly-android";
+        public const string DeveloperPayloadMonthlyApple = "devotional-monthly-ios";
+        public const string DeveloperPayloadYearlyApple = "devotional-yearly-ios";
+        public const string CancelSubscriptionAndroidUrl = "https://play.google.com/store/account/subscriptions";
+        public const string CancelSubscriptionIosUrl = "https://apps.apple.com/account/subscriptions";
+        public const string ManagerSubscriptionIosUrl = "https://apps.apple.com/account/subscriptions";
+
+        #endregion
+
+        public static readonly string[] FacebookPermisions = { "email", "public_profile" };
+
+        #region Data
+
+        public const string CacheSQLiteDbName = "cache.db3";
+        public const int CacheSQLiteDbVersion = 1;
+
+        public static IRemoteDataAccess RemoteData => new RemoteDataAccess();
+        public static ICacheDataAccess CacheData => new CacheDataAccess();
+        public static IFirebaseDataAccess FirebaseData => new FirebaseDataAccess();
+
+        #endregion
+    }
+}

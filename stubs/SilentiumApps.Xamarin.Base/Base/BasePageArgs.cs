@@ -1,0 +1,7 @@
+// Stand-in for the maker's base library: the base of the arguments handed between pages.
+namespace SilentiumApps.Xamarin.Base.Base
+{
+    public class BasePageArgs
+    {
+    }
+}

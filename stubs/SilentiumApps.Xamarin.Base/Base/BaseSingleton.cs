@@ -1,0 +1,15 @@
+// Stand-in for the maker's base library: one lazily built instance per type.
+using System;
+
+namespace SilentiumApps.Xamarin.Base.Base
+{
+    public abstract class BaseSingleton<T> where T : class
+    {
+        private static readonly Lazy<T> instance = new Lazy<T>(() => (T)Activator.CreateInstance(typeof(T), true));
+
+        /// <summary>
+        /// Built on first read with the type's own (usually private) constructor.
+        /// </summary>
+        public static T Instance => instance.Value;
+    }
+}
