@@ -2,6 +2,7 @@
 // that XAML binds as {Binding [Name]} to run the [CommandViewModel] method of that name.
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
@@ -33,8 +34,9 @@ namespace SilentiumApps.Xamarin.Base.Base
             {
                 if (!commands.TryGetValue(name, out var command))
                 {
-                    var method = GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                    if (method != null && method.GetCustomAttribute<CommandViewModelAttribute>() != null)
+                    var method = GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .FirstOrDefault(m => m.Name == name && m.GetCustomAttribute<CommandViewModelAttribute>() != null);
+                    if (method != null)
                     {
                         var withParameter = method.GetParameters().Length == 1;
                         command = new Command(state => method.Invoke(this, withParameter ? new[] { state } : new object[0]));
