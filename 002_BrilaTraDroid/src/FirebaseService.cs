@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.Media;
+using Android.OS;
 using Firebase.Messaging;
 using System;
 
@@ -11,12 +12,15 @@ namespace BrilaTra.Droid
     /// Declared as a messaging service so Firebase delivers incoming messages and token refreshes
     /// here.
     /// </summary>
-    [Service]
+    [Service(Exported = false)]
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class FirebaseService : FirebaseMessagingService
     {
         // Raised with the new token as sender; subscribers are never removed here.
         public static event EventHandler OnCreateToken;
+
+        // Android 8 and later show no notification that is not posted on a channel.
+        private const string ChannelId = "devotionals";
 
         public override void OnMessageReceived(RemoteMessage message)
         {
@@ -57,13 +61,14 @@ namespace BrilaTra.Droid
             catch { }
 
             // Request code 0 and OneShot: the intent can fire once, and each new notification
-            // reuses the same request code.
-            PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, 0, intent, PendingIntentFlags.OneShot);
+            // reuses the same request code. Android 12 and later require Immutable or Mutable.
+            PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
             Android.Net.Uri customSound = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
             var notification = message.GetNotification();
             Bitmap icon = BitmapFactory.DecodeResource(Resources, 2131492864);
-            var notificationBuider = new AndroidX.Core.App.NotificationCompat.Builder(this)
+            CreateNotificationChannel();
+            var notificationBuider = new AndroidX.Core.App.NotificationCompat.Builder(this, ChannelId)
                 .SetSmallIcon(2131492865)
                 .SetLargeIcon(icon)
                 .SetContentTitle(titulo)
@@ -76,6 +81,21 @@ namespace BrilaTra.Droid
             NotificationManager notificationManager = NotificationManager.FromContext(Application.Context);
             // A fixed ID means each new notification replaces the previous one.
             notificationManager.Notify(MainActivity.NOTIFICATION_ID, notificationBuider.Build());
+        }
+
+        /// <summary>
+        /// Runs before every notification: creating a channel that exists already keeps the
+        /// settings the reader gave it. The channel is named after the app.
+        /// </summary>
+        private void CreateNotificationChannel()
+        {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
+            {
+                return;
+            }
+
+            var channel = new NotificationChannel(ChannelId, ApplicationInfo.LoadLabel(PackageManager), NotificationImportance.Default);
+            NotificationManager.FromContext(Application.Context).CreateNotificationChannel(channel);
         }
 
     }

@@ -1,7 +1,5 @@
 using Android.Content;
 using BrilaTra.Library.Controls;
-using BrilaTra.Library.Extensions;
-using BrilaTra.Library.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;

@@ -1,14 +1,13 @@
 using Android.Content;
 using Android.Graphics.Drawables;
-using BrilaTra.Library.Controls;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
-[assembly: Xamarin.Forms.ExportRenderer(typeof(CustomPickerRenderer), typeof(BrilaTra.Droid.Renderers.CustomPickerRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Picker), typeof(BrilaTra.Droid.Renderers.CustomPickerRenderer))]
 namespace BrilaTra.Droid.Renderers
 {
     /// <summary>
-    /// The export registers this renderer against its own type, so it replaces no Picker rendering
-    /// unless that type is a rendered element.
+    /// Registered for every Xamarin.Forms Picker, such as the one inside PickerControl, so each
+    /// picker draws without the native underline.
     /// </summary>
     public class CustomPickerRenderer : PickerRenderer
     {

@@ -33,8 +33,16 @@ namespace BrilaTra.Droid.Services
         Android.Net.Uri pictureUri;
         private string currentPhotoPath;
 
-        public void TakePhoto(EventHandler onResult)
+        public async void TakePhoto(EventHandler onResult)
         {
+            // The manifest declares CAMERA, and then Android refuses the capture intent until the
+            // reader has granted it; a refusal leaves the callback uninvoked.
+            var permission = await Xamarin.Essentials.Permissions.RequestAsync<Xamarin.Essentials.Permissions.Camera>();
+            if (permission != Xamarin.Essentials.PermissionStatus.Granted)
+            {
+                return;
+            }
+
             resultFromCameraEventHandler = onResult;
 
             Intent intent = new Intent(MediaStore.ActionImageCapture);
