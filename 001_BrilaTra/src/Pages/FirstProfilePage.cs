@@ -11,5 +11,11 @@ namespace BrilaTra.Pages
             this.BindingContext = new ViewModels.Pages.FirstProfilePageViewModel();
             InitializeComponent();
         }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            (this.BindingContext as ViewModels.Pages.FirstProfilePageViewModel).Load();
+        }
     }
 }

@@ -217,7 +217,7 @@ namespace BrilaTra.ViewModels.Pages
 
         string GetCurrentLanguage()
         {
-            if (BaseSingleton<DataManager>.Instance.AppLanguage.Equals("es"))
+            if (BaseSingleton<DataManager>.Instance.AppLanguage.Contains("es"))
             {
                 return Resource.settings_spanishlanguage_enum;
             }
