@@ -19,6 +19,8 @@ namespace BrilaTra.Views
             BindingContext = new DevotionalDetailViewModel(devotional);
 
             InitializeComponent();
+            commentsList.ItemTemplate = LoadDataTemplate();
+            blogPostsList.ItemTemplate = CreateTitleItemTemplate();
         }
 
         private DataTemplate CreateTitleItemTemplate()
