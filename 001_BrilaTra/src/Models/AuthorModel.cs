@@ -39,9 +39,8 @@ namespace BrilaTra.Models
         {
             get
             {
-                // The resource key here is "LocalizedResources", not an author-specific key, so
-                // the prefix depends on that entry.
-                return BaseSingleton<LocalizedResources>.Instance["LocalizedResources"] + " " + Name;
+                // "More from" followed by the author's name.
+                return BaseSingleton<LocalizedResources>.Instance["author_more_from"] + " " + Name;
             }
         }
 
