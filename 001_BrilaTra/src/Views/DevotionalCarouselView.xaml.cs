@@ -17,8 +17,8 @@ namespace BrilaTra.Views
         public DevotionalCarouselView()
         {
             // Each instance creates its own view model, and every XAML binding resolves against
-            // it, including the OnChangePage and devotionals_emptydate indexers; Position writes
-            // page changes back to CarouselPositon.
+            // it, including the OnChangePage command and the devotionals_emptydata text;
+            // Position writes page changes back to CarouselPositon.
             this.BindingContext = new DevotionalCarouselViewModel();
             this.InitializeComponent();
         }
