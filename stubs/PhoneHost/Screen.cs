@@ -47,7 +47,8 @@ namespace PhoneHost
             {
                 var alert = Phone.Alert;
                 Line(0, "** alert: " + alert.Title + " — " + alert.Message);
-                Add(1, "button", alert.Accept, alert, () => Answer(true));
+                if (alert.Accept != null)
+                    Add(1, "button", alert.Accept, alert, () => Answer(true));
                 if (alert.Cancel != null)
                     Add(1, "button", alert.Cancel, alert, () => Answer(false));
             }

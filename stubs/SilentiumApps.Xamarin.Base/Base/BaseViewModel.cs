@@ -54,8 +54,6 @@ namespace SilentiumApps.Xamarin.Base.Base
 
         protected void SetValue<T>(T value, [CallerMemberName] string name = null)
         {
-            if (values.TryGetValue(name, out var old) && Equals(old, value))
-                return;
             values[name] = value;
             NotifyPropertyChanged(name);
         }

@@ -111,7 +111,7 @@ namespace BrilaTra.ViewModels.Views
 
                     if (Subscription.IsTrial)
                     {
-                        SubscriptionLengthReminder = string.Format(Resources["subscription_description_trial_text"], CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
+                        SubscriptionLengthReminder = string.Format(Resources["subscription_description_trial_text"], (Subscription.Until - Subscription.Since).Days, Subscription.Price);
                     }
                     else
                     {
