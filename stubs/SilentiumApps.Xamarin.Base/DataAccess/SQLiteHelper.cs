@@ -18,13 +18,16 @@ namespace SilentiumApps.Xamarin.Base.DataAccess
         private SQLiteHelper()
         { }
 
+        private int openedVersion;
+
         public SQLiteConnection Connection { get; private set; }
 
         public void Init(string name, int version)
         {
             var path = Path.Combine(Folder, name);
-            if (Connection != null && Connection.DatabasePath == path)
+            if (Connection != null && Connection.DatabasePath == path && openedVersion == version)
                 return;
+            openedVersion = version;
 
             Directory.CreateDirectory(Folder);
             Connection?.Close();

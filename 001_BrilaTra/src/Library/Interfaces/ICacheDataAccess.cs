@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using BrilaTra.Models;
 
 namespace BrilaTra.Library.Interfaces
@@ -21,5 +22,20 @@ namespace BrilaTra.Library.Interfaces
         NotificationChannelModel GetNotificationChannel(string appLanguage, string type, out bool fromRemote);
 
         bool UpdateDevotion(string devotionId, int commentsCount);
+
+        /// <summary>
+        /// The service's JSON of each successful read, stored by RemoteDataAccess under the keys
+        /// the readers above ask with.
+        /// </summary>
+        void SaveProfile(JObject profile);
+        void SaveDevotions(string language, int page, JArray devotions);
+        void SaveFilterDevotions(string language, int page, string filter, JArray devotions);
+        void SaveDevotion(JObject devotion);
+        void SaveAuthor(string devotionId, JObject author);
+        void SaveBlogSpotByAuthorId(string authorId, JArray blogPosts);
+        void SaveBibleVerse(string bibleVerseId, JObject bibleVerse);
+        void SaveDevotionIdFromBookmark(int bookmarkId, string devotionId);
+        void SaveComments(string devotionId, int page, JArray comments);
+        void SaveNotificationChannel(string appLanguage, string type, JObject channel);
     }
 }
