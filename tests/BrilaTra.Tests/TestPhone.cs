@@ -9,7 +9,7 @@ namespace BrilaTra.Tests
 {
     /// <summary>
     /// One phone stand-in for the whole run, as the app has one process: Forms and the app's
-    /// singletons are process-wide.
+    /// singletons are process-wide. It talks to one service replacement, started on a free port.
     /// </summary>
     public static class TestPhone
     {
@@ -17,12 +17,15 @@ namespace BrilaTra.Tests
 
         public static string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "brilatra-tests-" + Guid.NewGuid().ToString("N"));
 
+        public static string ServiceUrl { get; private set; }
+
         public static void Init()
         {
             if (started)
                 return;
             started = true;
-            Phone.Init("http://127.0.0.1:9", DataFolder);
+            ServiceUrl = Server.Program.Start(0);
+            Phone.Init(ServiceUrl, DataFolder);
         }
 
         /// <summary>

@@ -1,0 +1,89 @@
+using System;
+using BrilaTra.Library.Managers;
+using BrilaTra.Library.Support;
+using BrilaTra.Pages;
+using PhoneHost;
+using SilentiumApps.Xamarin.Base.DataAccess;
+using Xunit;
+
+namespace BrilaTra.Tests
+{
+    /// <summary>
+    /// The session across restarts and the cache of what the service gave. A new run of the app
+    /// is DataManager.Init, as each start calls it.
+    /// </summary>
+    public class CacheDataTests
+    {
+        static DataManager Data => Service.Data;
+
+        public CacheDataTests() => Service.SignIn("reader@brilatra.test", "reader");
+
+        [Fact]
+        public void ARestartWithASavedSessionOpensTheMainLayout()
+        {
+            Phone.Start();
+
+            Assert.IsType<LayoutPage>(Phone.App.MainPage);
+        }
+
+        [Fact]
+        public void WhatWasReadIsServedOfflineAndWhatWasNotFails()
+        {
+            Service.Run(() => Data.GetDevotions(1));
+            Service.Run(() => Data.GetAuthor("25"));
+            var online = ConfigValues.ServiceUrl;
+            try
+            {
+                ConfigValues.ServiceUrl = "http://127.0.0.1:9";
+                Data.Init();
+
+                Assert.Equal(20, Service.Run(() => Data.GetDevotions(1)).Count);
+                Assert.Equal("I Shall Not Want", Service.Run(() => Data.GetDevotion("25")).Title);
+                Assert.Equal("Ruth Alvarez", Service.Run(() => Data.GetAuthor("25")).Name);
+                Assert.ThrowsAny<Exception>(() => Service.Run(() => Data.GetDevotion("27")));
+            }
+            finally
+            {
+                ConfigValues.ServiceUrl = online;
+            }
+        }
+
+        [Fact]
+        public void FromRemoteHoldsWithinARunOnly()
+        {
+            Service.Run(() => Data.GetDevotion("24"));
+            Assert.NotNull(Data.CacheData.GetDevotion("24", out bool withinRun));
+            Assert.True(withinRun);
+
+            Data.Init();
+            Assert.NotNull(Data.CacheData.GetDevotion("24", out bool nextRun));
+            Assert.False(nextRun);
+        }
+
+        [Fact]
+        public void UpdateDevotionChangesTheCommentCountInTheCachedLists()
+        {
+            var count = Service.Run(() => Data.GetDevotions(1)).Find(d => d.Id == "23").CommentsCount;
+
+            Assert.True(Service.Run(() => Data.UpdateCachedDevotion("23", count + 1)));
+            Assert.Equal(count + 1, Service.Run(() => Data.GetDevotions(1)).Find(d => d.Id == "23").CommentsCount);
+        }
+
+        [Fact]
+        public void ANewCacheVersionDropsTheCachedEntriesAndKeepsTheSession()
+        {
+            Service.Run(() => Data.GetDevotion("22"));
+            try
+            {
+                SQLiteHelper.Instance.Init(ConfigValues.CacheSQLiteDbName, ConfigValues.CacheSQLiteDbVersion + 1);
+
+                Assert.Null(ConfigValues.CacheData.GetDevotion("22", out bool fromRemote));
+                Assert.Equal(1, Data.Session.UserId);
+            }
+            finally
+            {
+                Data.Init();
+            }
+        }
+    }
+}
