@@ -164,7 +164,7 @@ namespace PhoneHost
             return new MemoryStream(await client.GetByteArrayAsync(uri, cancellationToken));
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage();
 
         public void OpenUriAction(Uri uri) => Phone.OpenUri(uri);
 
@@ -200,6 +200,28 @@ namespace PhoneHost
         }
 
         protected override void DisableTimer() => enabled = false;
+    }
+
+    /// <summary>
+    /// The app's own storage, which Forms keeps downloaded images in: a folder in the temp folder.
+    /// </summary>
+    class FolderStorage : IIsolatedStorageFile
+    {
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "brilatra-phone-storage");
+
+        private static string Full(string path) => Path.Combine(Root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
     }
 
     class SystemResources : ISystemResourcesProvider
