@@ -1,5 +1,5 @@
 // Stand-in for CarouselView.FormsPlugin: shows the view at Position, keeps Position two-way and
-// runs PositionSelectedCommand when it changes.
+// runs PositionSelectedCommand when a position is shown (new items, or Position changed).
 using System.Collections;
 using System.Linq;
 using System.Windows.Input;
@@ -9,7 +9,7 @@ namespace CarouselView.FormsPlugin.Abstractions
 {
     public class CarouselViewControl : ContentView
     {
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselViewControl), propertyChanged: (b, o, n) => ((CarouselViewControl)b).ShowPosition());
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselViewControl), propertyChanged: (b, o, n) => ((CarouselViewControl)b).OnPositionChanged());
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselViewControl), 0, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((CarouselViewControl)b).OnPositionChanged());
         public static readonly BindableProperty PositionSelectedCommandProperty = BindableProperty.Create(nameof(PositionSelectedCommand), typeof(ICommand), typeof(CarouselViewControl));
         public static readonly BindableProperty ShowIndicatorsProperty = BindableProperty.Create(nameof(ShowIndicators), typeof(bool), typeof(CarouselViewControl), false);

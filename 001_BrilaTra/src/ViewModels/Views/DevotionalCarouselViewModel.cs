@@ -137,9 +137,9 @@ namespace BrilaTra.ViewModels.Views
                 await LoadMoreElements();
             }
             if (DevotionalViewList != null) {
-                // Loads the current view and the next two; indexes beyond the end throw and are
-                // ignored by the empty catch.
-                for (int i = CarouselPositon; i < CarouselPositon + 3; i++) {
+                // Loads the next two views and then the current one, whose date is the header's
+                // title; indexes beyond the end throw and are ignored by the empty catch.
+                for (int i = CarouselPositon + 2; i >= CarouselPositon; i--) {
                     try {
 						((DevotionalDetailViewModel)DevotionalViewList[i].BindingContext).Load();
 					}
