@@ -161,7 +161,10 @@ namespace PhoneHost
                     DrawLabel(label, depth);
                     break;
                 case Button button:
-                    Add(depth, "button", button.Text, button, () => ((IButtonController)button).SendClicked());
+                    if (button.IsEnabled)
+                        Add(depth, "button", button.Text, button, () => ((IButtonController)button).SendClicked());
+                    else
+                        Line(depth, "(disabled) " + button.Text);
                     break;
                 case Entry entry:
                     Add(depth, "entry", $"\"{entry.Text}\" ({entry.Placeholder})", entry, null);

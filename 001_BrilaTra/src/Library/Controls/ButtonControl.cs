@@ -28,6 +28,7 @@ namespace BrilaTra.Library.Controls
             button.SetBinding(Button.FontAttributesProperty, new Binding(nameof(TextAttribute), source: this));
             button.SetBinding(Button.CornerRadiusProperty, new Binding(nameof(CornerRadius), source: this));
             button.SetBinding(HorizontalOptionsProperty, new Binding(nameof(ContentHorizontalOptions), source: this));
+            button.SetBinding(IsEnabledProperty, new Binding(nameof(IsEnabled), source: this));
             button.Clicked += (s, e) =>
             {
                 Clicked?.Invoke(this, EventArgs.Empty);

@@ -1,0 +1,134 @@
+using System;
+using BrilaTra.Library.Managers;
+using BrilaTra.Resources;
+using BrilaTra.Support;
+using PhoneHost;
+using SilentiumApps.Xamarin.Base.Base;
+using Xunit;
+
+namespace BrilaTra.Tests
+{
+    /// <summary>
+    /// The sign-in flow and navigation as a reader goes through them on the phone stand-in.
+    /// </summary>
+    public class NavigationTests
+    {
+        static string T(string key) => BaseSingleton<LocalizedResources>.Instance[key];
+
+        static readonly Screen screen = new Screen();
+
+        /// <summary>
+        /// Runs a reader's command on the last drawn screen and draws it again once it shows what
+        /// is expected (replies from the service come on other threads; a sign-in takes several).
+        /// </summary>
+        public static string Do(string command, string expect = null)
+        {
+            var before = screen.Draw();
+            string problem = null;
+            TestPhone.OnPhone(() => problem = screen.Run(command));
+            Assert.True(problem == null, command + " on\n" + before);
+            if (expect != null)
+                Phone.Loop.RunUntil(() => screen.Draw().Contains(expect), 15000);
+            Phone.Loop.RunUntilIdle(200);
+            var shown = screen.Draw();
+            if (expect != null)
+                Assert.Contains(expect, shown);
+            return shown;
+        }
+
+        /// <summary>
+        /// From the login screen through the sign-in or registration pop-up's web page.
+        /// </summary>
+        public static string SignInOnScreen(string page, string expect)
+        {
+            TestPhone.Init();
+            Phone.Loop.RunUntilIdle(200);
+            BaseSingleton<DataManager>.Instance.Session = null;
+            BaseSingleton<DataManager>.Instance.ChangeAppLanguage("en-US");
+            Phone.Start();
+            Do("tap " + T(page.StartsWith("register") ? "login_register_button_text" : "login_emaillogin_button_text"));
+            return Do("web " + TestPhone.ServiceUrl + "/" + page, expect);
+        }
+
+        [Fact]
+        public void ASubscribedReaderSignsInToTheCarouselWithTheListAsBack()
+        {
+            var shown = SignInOnScreen("login?email=reader@brilatra.test&password=reader", "I Shall Not Want");
+
+            Assert.Contains("<carousel 1 of 20>", shown);
+            Assert.Contains("== Tuesday - 03/25/2025 ==", shown);
+
+            shown = Do("back", "<list of 20>");
+            Assert.Contains("== " + T("devotionallist_title") + " ==", shown);
+        }
+
+        [Fact]
+        public void ANewReaderSeesTheWelcomeThenMakesAProfile()
+        {
+            SignInOnScreen($"register?email={Guid.NewGuid():N}@brilatra.test&password=p&first_name=New&last_name=Reader", T("welcome_page1_title"));
+
+            Do("tap " + T("welcome_skip_button"), T("firstprofile_savechanges_button_text"));
+            Do("type 2 new reader");
+            Do("tap " + T("firstprofile_savechanges_button_text"), T("settings_profilenamewhitespace_alert_message"));
+
+            Do("answer " + T("exception_accept_button_text"));
+            Do("type 2 reader" + Environment.TickCount);
+            Do("tap " + T("firstprofile_savechanges_button_text"), "<carousel 1 of 20>");
+        }
+
+        [Fact]
+        public void ALapsedReaderStartsOnSubscriptionsWithoutDevotionsInTheMenu()
+        {
+            // The lapsed reader reads in Spanish.
+            var shown = SignInOnScreen("login?email=lapsed@brilatra.test&password=lapsed", "tap: button_menu.png");
+            Assert.Contains("== " + T("subscription_page_title") + " ==", shown);
+            Assert.False(BaseSingleton<DataManager>.Instance.HasSubcriptions);
+
+            shown = Do("tap button_menu.png", "-- menu --");
+            Assert.Contains("button: " + T("menu_subscriptions"), shown);
+            Assert.DoesNotContain(T("menu_devotionals"), shown);
+            Assert.DoesNotContain(T("menu_bookmarks"), shown);
+        }
+
+        [Fact]
+        public void TheMenuOpensPagesAndBackGoesToThePageBefore()
+        {
+            SignInOnScreen("login?email=reader@brilatra.test&password=reader", "I Shall Not Want");
+            Do("back", "<list of 20>");
+            Do("tap button_menu.png", "-- menu --");
+
+            var shown = Do("tap " + T("menu_bookmarks"), "== " + T("bookmarks_title_text") + " ==");
+            Assert.DoesNotContain("-- menu --", shown);
+            Assert.DoesNotContain("button_back.png", shown);
+
+            Do("tap button_menu.png", "-- menu --");
+            Do("tap " + T("menu_devotionals"), "<list of 20>");
+            Do("select Kindness at Work", "<carousel 3 of 20>");
+            Do("tap button_back.png", "== " + T("devotionallist_title") + " ==");
+        }
+
+        [Fact]
+        public void ANotificationOpensItsDevotionFirstWithTheListAsBack()
+        {
+            SignInOnScreen("login?email=reader@brilatra.test&password=reader", "I Shall Not Want");
+
+            Phone.Start(new PageArgs { DevotionId = "21" });
+            Phone.Loop.RunUntil(() => screen.Draw().Contains("Wings Like Eagles"), 15000);
+            Assert.DoesNotContain("<carousel", screen.Draw());
+
+            Do("back", "<list of 20>");
+        }
+
+        [Fact]
+        public void LogOutGoesToTheLoginPage()
+        {
+            SignInOnScreen("login?email=reader@brilatra.test&password=reader", "I Shall Not Want");
+            Do("back", "<list of 20>");
+            Do("tap button_menu.png", "-- menu --");
+            Do("tap " + T("menu_settings"), T("settings_logout_button_text"));
+
+            Do("tap " + T("settings_logout_button_text"), "button: " + T("login_fblogin_button_text"));
+            Assert.Null(BaseSingleton<DataManager>.Instance.Session);
+        }
+    }
+}
