@@ -315,7 +315,8 @@ namespace PhoneHost
             if (int.TryParse(which, out var number))
                 return number >= 1 && number <= Elements.Count ? Elements[number - 1] : null;
             return Elements.FirstOrDefault(e => e.Tap != null && e.Text.Equals(which, StringComparison.OrdinalIgnoreCase))
-                ?? Elements.FirstOrDefault(e => e.Tap != null && e.Text.IndexOf(which, StringComparison.OrdinalIgnoreCase) >= 0);
+                ?? Elements.FirstOrDefault(e => e.Tap != null && e.Text.IndexOf(which, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? Elements.FirstOrDefault(e => e.Text.IndexOf(which, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         /// <summary>

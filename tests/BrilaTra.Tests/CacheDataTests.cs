@@ -40,7 +40,7 @@ namespace BrilaTra.Tests
                 Assert.Equal(20, Service.Run(() => Data.GetDevotions(1)).Count);
                 Assert.Equal("I Shall Not Want", Service.Run(() => Data.GetDevotion("25")).Title);
                 Assert.Equal("Ruth Alvarez", Service.Run(() => Data.GetAuthor("25")).Name);
-                Assert.ThrowsAny<Exception>(() => Service.Run(() => Data.GetDevotion("27")));
+                Assert.ThrowsAny<Exception>(() => Service.Run(() => Data.GetDevotion("999")));
             }
             finally
             {

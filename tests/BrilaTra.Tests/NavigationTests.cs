@@ -62,8 +62,11 @@ namespace BrilaTra.Tests
             Assert.Contains("== " + T("devotionallist_title") + " ==", shown);
         }
 
-        [Fact]
-        public void ANewReaderSeesTheWelcomeThenMakesAProfile()
+        /// <summary>
+        /// Registers a new reader on screen: the welcome pop-up, then the first profile, where a
+        /// name with a space is refused, then the main layout.
+        /// </summary>
+        public static void NewReaderOnScreen()
         {
             SignInOnScreen($"register?email={Guid.NewGuid():N}@brilatra.test&password=p&first_name=New&last_name=Reader", T("welcome_page1_title"));
 
@@ -72,8 +75,15 @@ namespace BrilaTra.Tests
             Do("tap " + T("firstprofile_savechanges_button_text"), T("settings_profilenamewhitespace_alert_message"));
 
             Do("answer " + T("exception_accept_button_text"));
-            Do("type 2 reader" + Environment.TickCount);
+            Do("type 2 reader" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Do("tap " + T("firstprofile_savechanges_button_text"), "<carousel 1 of 20>");
+        }
+
+        [Fact]
+        public void ANewReaderSeesTheWelcomeThenMakesAProfile()
+        {
+            NewReaderOnScreen();
+            Assert.True(BaseSingleton<DataManager>.Instance.HasProfile);
         }
 
         [Fact]

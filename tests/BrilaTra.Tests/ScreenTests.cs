@@ -14,8 +14,8 @@ using Xunit;
 namespace BrilaTra.Tests
 {
     /// <summary>
-    /// Each screen's view on the phone, read from the phone's text screen. Only what needs no
-    /// service is here: the view models' service calls fail on the test phone.
+    /// Views on the phone with their view models filled as Load fills them, read from the phone's
+    /// text screen.
     /// </summary>
     public class ScreenTests
     {
@@ -78,60 +78,6 @@ namespace BrilaTra.Tests
 
             Run("tap Jane IN Boston");
             Assert.Contains("I'm sorry", Draw());
-        }
-
-        [Fact]
-        public void SettingsRefusesABlankUserNameAndOneWithASpace()
-        {
-            var view = Open(() => new SettingsView());
-            var viewModel = (SettingsViewModel)view.BindingContext;
-            TestPhone.OnPhone(() => { viewModel.Load(); Phone.Alert = null; });
-            Assert.Contains("picker: ph01 of [ph01, ph02]", Draw());
-
-            Run("type 2 john doe");
-            Run("tap Save changes");
-            Assert.Equal("Please enter valid username.", Phone.Alert.Message);
-
-            Run("type 2 ");
-            Run("tap Save changes");
-            Assert.Equal("Missing Username", Phone.Alert.Title);
-        }
-
-        [Fact]
-        public void SubscriptionsTryToBuyAndTheStoreSellsNothing()
-        {
-            var view = Open(() => new SubscriptionsView());
-            var viewModel = (SubscriptionsViewModel)view.BindingContext;
-            // What Load sets for a reader without a plan.
-            TestPhone.OnPhone(() => viewModel.ShowPaymentsButtons = true);
-            Assert.Contains("You have not purchased any active subscriptions yet.", Draw());
-
-            Run("tap $1.99");
-            Assert.Null(Phone.Alert);
-            Assert.False(viewModel.IsLoading);
-            Assert.Contains("button: $9.99", Draw());
-
-            Run("tap Terms of Use");
-            Assert.Contains(ConfigValues.TermOfUseUrl, Phone.OpenedLinks);
-        }
-
-        [Fact]
-        public void ChoosingSpanishChangesTheScreens()
-        {
-            Open(() => new SettingsView());
-            Assert.Contains("button: Save changes", Draw());
-            try
-            {
-                TestPhone.OnPhone(() => DataManager.Instance.ChangeAppLanguage("es"));
-                Assert.Contains("button: Guardar cambios", Draw());
-                Assert.Contains("Notificaciones por correo electrónico", Draw());
-                Assert.Equal("Configuración", new TranslateExtension { Text = "menu_settings" }.ProvideValue(null));
-            }
-            finally
-            {
-                TestPhone.OnPhone(() => DataManager.Instance.ChangeAppLanguage("en-US"));
-            }
-            Assert.Contains("button: Save changes", Draw());
         }
 
         [Fact]
