@@ -56,7 +56,8 @@ namespace BrilaTra.ViewModels.Views
             try {
 
                 var arguments = (PageArgs)args;
-                CarouselPositon = arguments?.DevotionPositionList == null ? 0 : arguments.DevotionPositionList;
+                // Starts at the first view; the position asked for is set below, once its page is in.
+                CarouselPositon = 0;
                 // Rebuilds only on first load, after the app language changes, or when the caller
                 // flags the list as changed; otherwise the existing views and paging state are
                 // kept.
