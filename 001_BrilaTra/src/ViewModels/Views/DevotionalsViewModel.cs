@@ -31,6 +31,9 @@ namespace BrilaTra.ViewModels.Views
 
         private int page;
         private int searchPage;
+        // The filter of the search shown, null when the full list is shown; the box's text may
+        // differ from it.
+        private string searchFilter;
 
         /// <summary>
         /// Invoked by Refresh with the last selected devotion so the page can scroll back to it.
@@ -84,7 +87,7 @@ namespace BrilaTra.ViewModels.Views
                     {
                         DevotionPositionList = SelectedIndex,
                         DevotionsListChanged = listChanged,
-                        Filter = Filter
+                        Filter = searchFilter
                     }, false);
                 }
             }
@@ -149,8 +152,7 @@ namespace BrilaTra.ViewModels.Views
             // Added on every Load, so each call attaches another handler to the shared PageManager
             // event.
             BaseSingleton<PageManager>.Instance.OnSearchIconTapped += OpenSearchBox;
-            IsFilterVisible = false; 
-            Filter = "";
+            OnCloseSearchBox(null);
 
             var nCurrentLanguage = DataManager.Instance.AppLanguage;
 
@@ -242,7 +244,7 @@ namespace BrilaTra.ViewModels.Views
                 var devotionals = new List<DevotionModel>();
 
                 // Verifyin if a search is been made to load filter information
-                if (!string.IsNullOrEmpty(Filter))
+                if (searchFilter != null)
                 {
                     // The page count comes from DataManager, presumably set by the last search or
                     // list request. A page past that count adds nothing, but the counter still
@@ -251,7 +253,7 @@ namespace BrilaTra.ViewModels.Views
                     searchPage = searchPage + 1;
                     if (searchPage <= countPage)
                     {
-                        devotionals = await DataManager.Instance.GetFilterDevotions(searchPage, Filter);
+                        devotionals = await DataManager.Instance.GetFilterDevotions(searchPage, searchFilter);
                     }
                 }
                 else
@@ -269,7 +271,7 @@ namespace BrilaTra.ViewModels.Views
                     DevotionList.Add(devotional);
                 }
 
-                if (string.IsNullOrEmpty(Filter))
+                if (searchFilter == null)
                 {
                     // The backup is refreshed only when no filter is active, so search results
                     // never overwrite the unfiltered list.
@@ -285,6 +287,7 @@ namespace BrilaTra.ViewModels.Views
         {
             IsFilterVisible = false;
             filterApplied = false;
+            searchFilter = null;
             listChanged = true;
             // Shares the backup instance itself rather than a copy, so later LoadMoreItems calls
             // add to both.
@@ -314,6 +317,7 @@ namespace BrilaTra.ViewModels.Views
                     if (devotions != null)
                     {
                         DevotionList = new ObservableCollection<DevotionModel>(devotions);
+                        searchFilter = Filter;
                     }                    
                 }
                 catch { }
