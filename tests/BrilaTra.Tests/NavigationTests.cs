@@ -130,6 +130,19 @@ namespace BrilaTra.Tests
         }
 
         [Fact]
+        public void ANotificationStartsALapsedReaderOnSubscriptions()
+        {
+            SignInOnScreen("login?email=lapsed@brilatra.test&password=lapsed", "tap: button_menu.png");
+
+            Phone.Start(new PageArgs { DevotionId = "27" });
+            Phone.Loop.RunUntil(() => screen.Draw().Contains("== "), 15000);
+            Assert.Contains("== " + T("subscription_page_title") + " ==", screen.Draw());
+
+            var shown = Do("tap button_menu.png", "-- menu --");
+            Assert.DoesNotContain(T("menu_devotionals"), shown);
+        }
+
+        [Fact]
         public void LogOutGoesToTheLoginPage()
         {
             SignInOnScreen("login?email=reader@brilatra.test&password=reader", "I Shall Not Want");

@@ -94,7 +94,10 @@ namespace BrilaTra.Managers
                 Detail.HasTabs = Detail.ViewItems.Count > 1;
                 Detail.SelectedIndex = page.GetViewId();
             };
-            navigationManager.Init(subscribed, fromNotification, args);
+            // A notification's devotion opens first only for a subscribed reader; any other
+            // reader starts on Subscriptions, as a start without a notification does.
+            fromNotification = fromNotification && subscribed;
+            navigationManager.Init(subscribed, fromNotification, fromNotification ? args : null);
         }
 
         public void DoLogout()
