@@ -179,6 +179,15 @@ namespace Server
                 return devotion == null ? Results.NotFound() : Html("Photo by " + devotion.Credit, "");
             });
 
+            // The page of one reader's subscription, where a subscription bought on the web is
+            // managed.
+            app.MapGet("/profiles/{profileId:int}/subscriptions/{subscriptionId:int}", (int profileId, int subscriptionId) =>
+            {
+                var subscription = store.Users.FirstOrDefault(u => u.Id == profileId)?.Subscriptions.FirstOrDefault(s => s.Id == subscriptionId);
+                return subscription == null ? Results.NotFound() :
+                    Html(store.Products.First(p => p.Id == subscription.Product).Name, $"<p>Valid until {subscription.ValidTo:yyyy-MM-dd}.</p><p>{(subscription.AutoRenew ? "Renews" : "Does not renew")} at its end.</p>");
+            });
+
             var audio = Store.File("devotion.wav");
             var image = Store.File("image.png");
             app.MapGet("/audio/devotion.wav", () => Results.Bytes(audio, "audio/wav"));

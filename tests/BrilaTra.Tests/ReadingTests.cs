@@ -1,4 +1,5 @@
 using System;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using BrilaTra.Library.Managers;
 using BrilaTra.Library.Support;
@@ -89,6 +90,20 @@ namespace BrilaTra.Tests
 
             Do("tap " + T("subscription_termofuse"));
             Assert.Contains(ConfigValues.TermOfUseUrl, Phone.OpenedLinks);
+        }
+
+        [Fact]
+        public void CancellingAWebSubscriptionOpensItsPageOnTheService()
+        {
+            SignInOnScreen("login?email=reader@brilatra.test&password=reader", "I Shall Not Want");
+            Do("back", "<list of 20>");
+            OpenFromMenu(T("menu_subscriptions"), T("subscription_button_cancel"));
+
+            Do("tap " + T("subscription_button_cancel"));
+            var page = TestPhone.ServiceUrl + "/profiles/1/subscriptions/1";
+            Assert.Equal(page, Phone.OpenedLinks[^1]);
+            using var client = new HttpClient();
+            Assert.Contains("<h1>Yearly</h1>", client.GetStringAsync(page).Result);
         }
 
         [Fact]

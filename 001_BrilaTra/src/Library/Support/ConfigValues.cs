@@ -35,6 +35,10 @@ namespace BrilaTra.Library.Support
         public static string RestorePurchasesUrl => ServiceUrl + "/restore-purchases";
         public static string BlogPostAuthor => ServiceUrl + "/blog_posts/{0}";
         public static string WebServicesShareDevotions => ServiceUrl + "/devotions/{0}";
+        /// <summary>
+        /// The service's page of one subscription: {0} the profile id, {1} the subscription id.
+        /// </summary>
+        public static string ManagerSubscriptionIosUrl => ServiceUrl + "/profiles/{0}/subscriptions/{1}";
         public const string Number = "tel:+15550100100";
 
         #endregion
@@ -51,7 +55,6 @@ namespace BrilaTra.Library.Support
         public const string DeveloperPayloadYearlyApple = "devotional-yearly-ios";
         public const string CancelSubscriptionAndroidUrl = "https://play.google.com/store/account/subscriptions";
         public const string CancelSubscriptionIosUrl = "https://apps.apple.com/account/subscriptions";
-        public const string ManagerSubscriptionIosUrl = "https://apps.apple.com/account/subscriptions";
 
         #endregion
 
