@@ -20,11 +20,6 @@ namespace PhoneHost
         private readonly Queue<Action> work = new Queue<Action>();
         private readonly List<(DateTime Due, TimeSpan Interval, Func<bool> Callback)> timers = new List<(DateTime, TimeSpan, Func<bool>)>();
 
-        /// <summary>
-        /// What the app threw on the main loop; a phone would have closed the app.
-        /// </summary>
-        public List<Exception> Errors { get; } = new List<Exception>();
-
         public override void Post(SendOrPostCallback callback, object state) => Enqueue(() => callback(state));
 
         public override void Send(SendOrPostCallback callback, object state) => callback(state);
@@ -90,7 +85,6 @@ namespace PhoneHost
             }
             catch (Exception e)
             {
-                Errors.Add(e);
                 Console.Error.WriteLine("app error: " + e);
             }
             finally

@@ -30,7 +30,7 @@ namespace BrilaTra.Library.DataAccess
         /// <summary>
         /// A value escaped for the URL.
         /// </summary>
-        static string E(object value) => Uri.EscapeDataString(value?.ToString() ?? "");
+        static string EscapeForUrl(object value) => Uri.EscapeDataString(value?.ToString() ?? "");
 
         #region Sign-in
 
@@ -80,7 +80,7 @@ namespace BrilaTra.Library.DataAccess
         /// <summary>
         /// True when another reader already has the name.
         /// </summary>
-        public async Task<bool> VerifyUserName(string userName) => (bool)(await Network.Get(Url("usernames/" + E(userName))))["exists"];
+        public async Task<bool> VerifyUserName(string userName) => (bool)(await Network.Get(Url("usernames/" + EscapeForUrl(userName))))["exists"];
 
         /// <summary>
         /// The photo (a data URI) is sent only when the reader picked one.
@@ -108,7 +108,7 @@ namespace BrilaTra.Library.DataAccess
         /// </summary>
         public async Task<List<DevotionModel>> GetDevotions(string language, int page)
         {
-            var response = await Network.Get(Url($"devotions?locale={E(language)}&page={page}"));
+            var response = await Network.Get(Url($"devotions?locale={EscapeForUrl(language)}&page={page}"));
             var devotions = (JArray)response["data"];
 
             BaseSingleton<DataManager>.Instance.SetDevotionalsCountPage((int)response["meta"]["total_pages"]);
@@ -119,7 +119,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<List<DevotionModel>> GetFilterDevotions(string language, int page, string filter)
         {
-            var response = await Network.Get(Url($"devotions/search?locale={E(language)}&filter={E(filter)}&page={page}"));
+            var response = await Network.Get(Url($"devotions/search?locale={EscapeForUrl(language)}&filter={EscapeForUrl(filter)}&page={page}"));
             var devotions = (JArray)response["data"];
 
             BaseSingleton<DataManager>.Instance.SetDevotionalsSearchCountPage((int)response["meta"]["total_pages"]);
@@ -130,7 +130,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<DevotionModel> GetDevotion(string devotionId)
         {
-            var devotion = (JObject)(await Network.Get(Url("devotions/" + E(devotionId))))["data"];
+            var devotion = (JObject)(await Network.Get(Url("devotions/" + EscapeForUrl(devotionId))))["data"];
             Cache.SaveDevotion(devotion);
 
             return new DevotionModel(devotion);
@@ -138,7 +138,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<AuthorModel> GetAuthor(string devotionId)
         {
-            var author = (JObject)(await Network.Get(Url($"devotions/{E(devotionId)}/author")))["data"];
+            var author = (JObject)(await Network.Get(Url($"devotions/{EscapeForUrl(devotionId)}/author")))["data"];
             Cache.SaveAuthor(devotionId, author);
 
             return new AuthorModel(author);
@@ -146,7 +146,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<List<BlogPostModel>> GetBlogSpotByAuthorId(string authorId)
         {
-            var posts = (JArray)(await Network.Get(Url($"authors/{E(authorId)}/blog_posts")))["data"];
+            var posts = (JArray)(await Network.Get(Url($"authors/{EscapeForUrl(authorId)}/blog_posts")))["data"];
             Cache.SaveBlogSpotByAuthorId(authorId, posts);
 
             return posts.Select(post => new BlogPostModel((JObject)post)).ToList();
@@ -154,7 +154,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<BibleVerseModel> GetBibleVerse(string bibleVerseId)
         {
-            var verse = (JObject)(await Network.Get(Url("bible_verses/" + E(bibleVerseId))))["data"];
+            var verse = (JObject)(await Network.Get(Url("bible_verses/" + EscapeForUrl(bibleVerseId))))["data"];
             Cache.SaveBibleVerse(bibleVerseId, verse);
 
             return new BibleVerseModel(verse);
@@ -187,7 +187,7 @@ namespace BrilaTra.Library.DataAccess
             };
         }
 
-        public async Task<bool> CheckDevotionBookmark(string devotionId) => (bool)(await Network.Get(Url($"devotions/{E(devotionId)}/bookmarked")))["bookmarked"];
+        public async Task<bool> CheckDevotionBookmark(string devotionId) => (bool)(await Network.Get(Url($"devotions/{EscapeForUrl(devotionId)}/bookmarked")))["bookmarked"];
 
         public async Task<bool> SaveBookmark(BookmarkModel bookmark)
         {
@@ -224,7 +224,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<List<CommentModel>> GetComments(string devotionId, int page)
         {
-            var comments = (JArray)(await Network.Get(Url($"devotions/{E(devotionId)}/comments?page={page}")))["data"];
+            var comments = (JArray)(await Network.Get(Url($"devotions/{EscapeForUrl(devotionId)}/comments?page={page}")))["data"];
             Cache.SaveComments(devotionId, page, comments);
 
             return comments.Select(comment => new CommentModel((JObject)comment)).ToList();
@@ -232,7 +232,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<bool> SendComment(string devotionId, string comment)
         {
-            await Network.Post(Url($"devotions/{E(devotionId)}/comments"), new { body = comment });
+            await Network.Post(Url($"devotions/{EscapeForUrl(devotionId)}/comments"), new { body = comment });
 
             return true;
         }
@@ -243,7 +243,7 @@ namespace BrilaTra.Library.DataAccess
 
         public async Task<NotificationChannelModel> GetNotificationChannel(string appLanguage, string type)
         {
-            var channel = (JObject)(await Network.Get(Url($"notification_channels?locale={E(appLanguage)}&type={E(type)}")))["data"];
+            var channel = (JObject)(await Network.Get(Url($"notification_channels?locale={EscapeForUrl(appLanguage)}&type={EscapeForUrl(type)}")))["data"];
             Cache.SaveNotificationChannel(appLanguage, type, channel);
 
             return new NotificationChannelModel(channel);

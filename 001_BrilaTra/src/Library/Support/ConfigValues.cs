@@ -5,17 +5,17 @@ using BrilaTra.Library.Interfaces;
 namespace BrilaTra.Library.Support
 {
     /// <summary>
-    /// Addresses, store products and data sources. The service's address is a setting: the
-    /// BRILATRA_SERVICE_URL environment variable, or ServiceUrl set by the host.
+    /// Addresses, store products and data sources. The service's address is a setting that the
+    /// head may change at start.
     /// </summary>
     public static class ConfigValues
     {
-        public static string ServiceUrl { get; set; } = Environment.GetEnvironmentVariable("BRILATRA_SERVICE_URL") ?? "https://service.devotional.example";
+        public static string ServiceUrl { get; set; } = "https://service.devotional.example";
 
         /// <summary>
-        /// The remote log (Firebase's REST database); on the phone stand-in the service replacement.
+        /// The remote log (Firebase's REST database).
         /// </summary>
-        public static string FirebaseUrl { get; set; } = Environment.GetEnvironmentVariable("BRILATRA_FIREBASE_URL") ?? "https://devotional-log.firebaseio.com";
+        public static string FirebaseUrl { get; set; } = "https://devotional-log.firebaseio.com";
 
         #region Web pages
 
