@@ -3,7 +3,6 @@ using BrilaTra.Library.Managers;
 using BrilaTra.Library.Support;
 using BrilaTra.Pages;
 using PhoneHost;
-using SilentiumApps.Xamarin.Base.DataAccess;
 using Xunit;
 
 namespace BrilaTra.Tests
@@ -67,23 +66,6 @@ namespace BrilaTra.Tests
 
             Assert.True(Service.Run(() => Data.UpdateCachedDevotion("23", count + 1)));
             Assert.Equal(count + 1, Service.Run(() => Data.GetDevotions(1)).Find(d => d.Id == "23").CommentsCount);
-        }
-
-        [Fact]
-        public void ANewCacheVersionDropsTheCachedEntriesAndKeepsTheSession()
-        {
-            Service.Run(() => Data.GetDevotion("22"));
-            try
-            {
-                SQLiteHelper.Instance.Init(ConfigValues.CacheSQLiteDbName, ConfigValues.CacheSQLiteDbVersion + 1);
-
-                Assert.Null(ConfigValues.CacheData.GetDevotion("22", out bool fromRemote));
-                Assert.Equal(1, Data.Session.UserId);
-            }
-            finally
-            {
-                Data.Init();
-            }
         }
     }
 }

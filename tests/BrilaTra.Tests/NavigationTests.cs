@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.Net.Http;
 using BrilaTra.Library.Managers;
+using BrilaTra.Library.Support;
 using BrilaTra.Resources;
 using BrilaTra.Support;
 using PhoneHost;
@@ -41,13 +44,18 @@ namespace BrilaTra.Tests
         /// </summary>
         public static string SignInOnScreen(string page, string expect)
         {
+            StartSignedOut();
+            Do("tap " + T(page.StartsWith("register") ? "login_register_button_text" : "login_emaillogin_button_text"));
+            return Do("web " + TestPhone.ServiceUrl + "/" + page, expect);
+        }
+
+        static void StartSignedOut()
+        {
             TestPhone.Init();
             Phone.Loop.RunUntilIdle(200);
             BaseSingleton<DataManager>.Instance.Session = null;
             BaseSingleton<DataManager>.Instance.ChangeAppLanguage("en-US");
             Phone.Start();
-            Do("tap " + T(page.StartsWith("register") ? "login_register_button_text" : "login_emaillogin_button_text"));
-            return Do("web " + TestPhone.ServiceUrl + "/" + page, expect);
         }
 
         [Fact]
@@ -62,28 +70,62 @@ namespace BrilaTra.Tests
             Assert.Contains("== " + T("devotionallist_title") + " ==", shown);
         }
 
+        [Fact]
+        public void FacebookAccessSignsTheDeviceAccountInToTheCarousel()
+        {
+            StartSignedOut();
+            Do("tap " + T("login_fblogin_button_text"), "<carousel 1 of 20>");
+            Assert.Equal(1, BaseSingleton<DataManager>.Instance.Session.UserId);
+        }
+
+        [Fact]
+        public void AWrongCodeShowsTheFailureAndClosingThePopUpSignsNobodyIn()
+        {
+            StartSignedOut();
+            Do("tap " + T("login_emaillogin_button_text"), "-- pop-up --");
+            Do("web " + ConfigValues.RedirectUrl + "?code=wrong", "The sign-in code is not valid.");
+            Assert.Null(BaseSingleton<DataManager>.Instance.Session);
+
+            Do("answer " + T("exception_accept_button_text"));
+            Do("tap " + T("login_emaillogin_button_text"), "-- pop-up --");
+            var shown = Do("tap close_button");
+            Assert.DoesNotContain("-- pop-up --", shown);
+            Assert.Contains("button: " + T("login_fblogin_button_text"), shown);
+            Assert.Null(BaseSingleton<DataManager>.Instance.Session);
+        }
+
         /// <summary>
-        /// Registers a new reader on screen: the welcome pop-up, then the first profile, where a
-        /// name with a space is refused, then the main layout.
+        /// Registers a new reader on screen: the welcome pop-up, then the first profile, where the
+        /// camera's picture is taken, a name with a space and a taken name are refused, then the
+        /// main layout.
         /// </summary>
         public static void NewReaderOnScreen()
         {
             SignInOnScreen($"register?email={Guid.NewGuid():N}@brilatra.test&password=p&first_name=New&last_name=Reader", T("welcome_page1_title"));
 
             Do("tap " + T("welcome_skip_button"), T("firstprofile_savechanges_button_text"));
+            Do("tap 1", T("first_profile_get_photo_camera"));
+            Do("answer " + T("first_profile_get_photo_camera"));
             Do("type 2 new reader");
             Do("tap " + T("firstprofile_savechanges_button_text"), T("settings_profilenamewhitespace_alert_message"));
-
             Do("answer " + T("exception_accept_button_text"));
+            Do("type 2 rita");
+            Do("tap " + T("firstprofile_savechanges_button_text"), T("settings_user_exist"));
+            Do("answer " + T("exception_accept_button_text"));
+
             Do("type 2 reader" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Do("tap " + T("firstprofile_savechanges_button_text"), "<carousel 1 of 20>");
         }
 
         [Fact]
-        public void ANewReaderSeesTheWelcomeThenMakesAProfile()
+        public void ANewReaderSeesTheWelcomeThenMakesAProfileWithThePhoto()
         {
             NewReaderOnScreen();
             Assert.True(BaseSingleton<DataManager>.Instance.HasProfile);
+
+            var photo = Service.Run(() => BaseSingleton<DataManager>.Instance.GetProfile()).ProfileImage;
+            using var client = new HttpClient();
+            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "picture.png")), client.GetByteArrayAsync(photo).Result);
         }
 
         [Fact]

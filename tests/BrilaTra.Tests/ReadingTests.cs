@@ -36,6 +36,10 @@ namespace BrilaTra.Tests
             Do("tap close_button");
             Do("tap Grace Lin IN Vancouver, Canada", "Gardener, writer and retreat leader.");
             Do("tap close_button");
+            Do("tap Image: Mia Berg");
+            Do("select Lessons from a pruned rosebush");
+            Assert.Contains(TestPhone.ServiceUrl + "/credits/24", Phone.OpenedLinks);
+            Assert.Contains(string.Format(ConfigValues.BlogPostAuthor, "5"), Phone.OpenedLinks);
 
             var comment = "Amen " + Guid.NewGuid().ToString("N");
             var entry = Regex.Match(shown, @"\[(\d+)\] entry: .*\(" + T("devotional_add_comment")).Groups[1].Value;
@@ -126,6 +130,8 @@ namespace BrilaTra.Tests
             Do("tap " + T("subscription_message_contact"), T("contact_faq_button_text"));
             Do("tap " + T("contact_faq_button_text"));
             Assert.Contains(ConfigValues.HelpUrl, Phone.OpenedLinks);
+            Do("tap " + T("contact_supportemail_text"));
+            Assert.Equal("mailto:" + T("contact_supportemail_text"), Phone.OpenedLinks[^1]);
         }
     }
 }
