@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using BrilaTra.Library.Managers;
 using BrilaTra.Library.Support;
 using BrilaTra.Resources;
@@ -132,7 +133,7 @@ namespace BrilaTra.Tests
         public void ALapsedReaderStartsOnSubscriptionsWithoutDevotionsInTheMenu()
         {
             // The lapsed reader reads in Spanish.
-            var shown = SignInOnScreen("login?email=lapsed@brilatra.test&password=lapsed", "tap: button_menu.png");
+            var shown = SignInOnScreen("login?email=lapsed@brilatra.test&password=lapsed", "button: $1.99");
             Assert.Contains("== " + T("subscription_page_title") + " ==", shown);
             Assert.False(BaseSingleton<DataManager>.Instance.HasSubcriptions);
 
@@ -174,10 +175,11 @@ namespace BrilaTra.Tests
         [Fact]
         public void ANotificationStartsALapsedReaderOnSubscriptions()
         {
-            SignInOnScreen("login?email=lapsed@brilatra.test&password=lapsed", "tap: button_menu.png");
+            SignInOnScreen("login?email=lapsed@brilatra.test&password=lapsed", "button: $1.99");
 
             Phone.Start(new PageArgs { DevotionId = "27" });
-            Phone.Loop.RunUntil(() => screen.Draw().Contains("== "), 15000);
+            // The layout's header is blank until the first page is in.
+            Phone.Loop.RunUntil(() => Regex.IsMatch(screen.Draw(), @"== \S"), 15000);
             Assert.Contains("== " + T("subscription_page_title") + " ==", screen.Draw());
 
             var shown = Do("tap button_menu.png", "-- menu --");

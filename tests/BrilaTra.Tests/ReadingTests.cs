@@ -37,7 +37,8 @@ namespace BrilaTra.Tests
             Do("tap Grace Lin IN Vancouver, Canada", "Gardener, writer and retreat leader.");
             Do("tap close_button");
             Do("tap Image: Mia Berg");
-            Do("select Lessons from a pruned rosebush");
+            // The blog posts come in after the page: the comment entry is numbered after them.
+            shown = Do("select Lessons from a pruned rosebush");
             Assert.Contains(TestPhone.ServiceUrl + "/credits/24", Phone.OpenedLinks);
             Assert.Contains(string.Format(ConfigValues.BlogPostAuthor, "5"), Phone.OpenedLinks);
 
