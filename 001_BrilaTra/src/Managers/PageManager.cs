@@ -96,8 +96,7 @@ namespace BrilaTra.Managers
             };
             // A notification's devotion opens first only for a subscribed reader; any other
             // reader starts on Subscriptions, as a start without a notification does.
-            fromNotification = fromNotification && subscribed;
-            navigationManager.Init(subscribed, fromNotification, fromNotification ? args : null);
+            navigationManager.Init(subscribed, fromNotification && subscribed, subscribed ? args : null);
         }
 
         public void DoLogout()

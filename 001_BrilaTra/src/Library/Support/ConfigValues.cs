@@ -1,4 +1,3 @@
-using System;
 using BrilaTra.Library.DataAccess;
 using BrilaTra.Library.Interfaces;
 
