@@ -40,6 +40,13 @@ namespace BrilaTra.Tests
                 Assert.Equal("I Shall Not Want", Service.Run(() => Data.GetDevotion("25")).Title);
                 Assert.Equal("Ruth Alvarez", Service.Run(() => Data.GetAuthor("25")).Name);
                 Assert.ThrowsAny<Exception>(() => Service.Run(() => Data.GetDevotion("999")));
+
+                // The carousel's header is the date of the devotion shown, whichever load ends last.
+                Phone.Start();
+                Phone.Loop.RunUntilIdle(300);
+                Assert.Contains("== Tuesday - 03/25/2025 ==", new Screen().Draw());
+                NavigationTests.Do("swipe left");
+                Assert.Contains("== Sunday - 03/23/2025 ==", NavigationTests.Do("swipe left", "<carousel 3 of 20>"));
             }
             finally
             {

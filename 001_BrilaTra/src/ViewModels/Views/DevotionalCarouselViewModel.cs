@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using BrilaTra.Library.Managers;
+using BrilaTra.Managers;
 using BrilaTra.Models;
 using BrilaTra.Resources;
 using BrilaTra.Support;
@@ -138,9 +139,12 @@ namespace BrilaTra.ViewModels.Views
                 await LoadMoreElements();
             }
             if (DevotionalViewList != null) {
-                // Loads the next two views and then the current one, whose date is the header's
-                // title; indexes beyond the end throw and are ignored by the empty catch.
-                for (int i = CarouselPositon + 2; i >= CarouselPositon; i--) {
+                // The header shows the date of the devotion on screen, whichever load ends last.
+                if (CarouselPositon < DevotionalViewList.Count)
+                    Device.BeginInvokeOnMainThread(() => BaseSingleton<PageManager>.Instance.SetTitle(((DevotionalDetailViewModel)DevotionalViewList[CarouselPositon].BindingContext).CarouselDevotionMode.MeditationDateText));
+                // Loads the current view and the next two; indexes beyond the end throw and are
+                // ignored by the empty catch.
+                for (int i = CarouselPositon; i < CarouselPositon + 3; i++) {
                     try {
 						((DevotionalDetailViewModel)DevotionalViewList[i].BindingContext).Load();
 					}

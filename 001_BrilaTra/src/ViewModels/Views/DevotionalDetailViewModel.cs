@@ -34,7 +34,7 @@ namespace BrilaTra.ViewModels.Views
         private int commentPage;
         private ISimpleAudioPlayer _player;
         private bool isAudioPause;
-        private DevotionModel CarouselDevotionMode;
+        public DevotionModel CarouselDevotionMode;
 
         public DevotionModel devotion;
 
@@ -343,7 +343,8 @@ namespace BrilaTra.ViewModels.Views
 
                 // Devotion must be set by this point; if both sources were absent or the fetch
                 // returned null, this dereference throws and falls into the generic catch below.
-                Device.BeginInvokeOnMainThread(() => BaseSingleton<PageManager>.Instance.SetTitle(Devotion.MeditationDateText));
+                if (CarouselDevotionMode == null)
+                    Device.BeginInvokeOnMainThread(() => BaseSingleton<PageManager>.Instance.SetTitle(Devotion.MeditationDateText));
                 IsFavorite = Devotion.IsFavorite;
                 // We are setting the devotional because if it's new the data must be reloaded
                 if (devotion == null || !devotion.Id.Equals(ActualDevotion))
