@@ -45,7 +45,7 @@ namespace BrilaTra.Tests
                 Phone.Start();
                 Phone.Loop.RunUntilIdle(300);
                 Assert.Contains("== Tuesday - 03/25/2025 ==", new Screen().Draw());
-                NavigationTests.Do("swipe left");
+                Assert.Contains("== Monday - 03/24/2025 ==", NavigationTests.Do("swipe left", "<carousel 2 of 20>"));
                 Assert.Contains("== Sunday - 03/23/2025 ==", NavigationTests.Do("swipe left", "<carousel 3 of 20>"));
             }
             finally
