@@ -131,7 +131,8 @@ namespace BrilaTra.Library.Navigation {
                         // view nor any event changes.
                         try {
 							this.CurrentView = this.Views[args.InternalId].View;
-							this.Delegate.ChangeView(page);
+							this.ViewId = args.InternalId;
+							this.Delegate.ChangeView(this);
 						} catch {
 						}
                     }

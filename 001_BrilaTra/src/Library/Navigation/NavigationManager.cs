@@ -67,8 +67,9 @@ namespace BrilaTra.Library.Navigation {
             }
 
             this.OnMultiView?.Invoke(this.CurrentPage, EventArgs.Empty);
-            // The sender is a boxed bool: true only when this call was given a back target.
-            this.OnSetBackButtonVisibility?.Invoke(fromPage != null, EventArgs.Empty);
+            // The sender is a boxed bool: true when the page has a back target, given by this
+            // call or kept from before.
+            this.OnSetBackButtonVisibility?.Invoke(this.CurrentPage.HasBack, EventArgs.Empty);
             
             // Listeners can tell a forward move from a back move by which of these two events is
             // raised.
