@@ -1,9 +1,16 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using BrilaTra.Library.Managers;
 using BrilaTra.Library.Support;
 using BrilaTra.Pages;
+using BrilaTra.Resources;
 using PhoneHost;
+using SilentiumApps.Xamarin.Base.Base;
+using SilentiumApps.Xamarin.Base.DataAccess;
 using Xunit;
+using static BrilaTra.Tests.NavigationTests;
 
 namespace BrilaTra.Tests
 {
@@ -51,6 +58,67 @@ namespace BrilaTra.Tests
             finally
             {
                 ConfigValues.ServiceUrl = online;
+            }
+        }
+
+        /// <summary>
+        /// On a phone with nothing cached, what the service can't give shows the error alert and
+        /// can be tried again: back from the empty carousel, the list's next page, the comments'
+        /// next page, the audio.
+        /// </summary>
+        [Fact]
+        public void WhatWasNeverReadFailsWithTheAlertAndCanBeTriedAgain()
+        {
+            static string T(string key) => BaseSingleton<LocalizedResources>.Instance[key];
+            var folder = SQLiteHelper.Folder;
+            // A service of its own, whose files stop with it (started off the main loop, which
+            // nothing runs while this thread waits).
+            var service = Server.Program.Build(0);
+            Task.Run(() => service.StartAsync()).Wait();
+            var serviceUrl = service.Urls.First();
+            try
+            {
+                SQLiteHelper.Folder = Path.Combine(TestPhone.DataFolder, "new-phone");
+                ConfigValues.ServiceUrl = serviceUrl;
+                Data.Init();
+                Service.SignIn("reader@brilatra.test", "reader");
+                ConfigValues.ServiceUrl = "http://127.0.0.1:9";
+                Phone.Start();
+                var error = "** alert: " + T("exception_error_title") + " — " + T("exception_message");
+                Assert.True(Phone.Loop.RunUntil(() => Phone.Alert != null));
+                Do("answer " + T("exception_accept_button_text"));
+                Do("back", error);
+                Assert.Contains("== " + T("devotionallist_title") + " ==", Do("answer " + T("exception_accept_button_text")));
+
+                ConfigValues.ServiceUrl = serviceUrl;
+                Phone.Start();
+                Phone.Loop.RunUntil(() => new Screen().Draw().Contains("I Shall Not Want"));
+                Do("back", "<list of 20>");
+                ConfigValues.ServiceUrl = "http://127.0.0.1:9";
+                Do("scroll", error);
+                Do("answer " + T("exception_accept_button_text"));
+                ConfigValues.ServiceUrl = serviceUrl;
+                Do("scroll", "<list of 25>");
+
+                Do("select I Shall Not Want", "<list of 10>");
+                ConfigValues.ServiceUrl = "http://127.0.0.1:9";
+                Do("tap " + T("devotional_comments_showmore"), error);
+                Do("answer " + T("exception_accept_button_text"));
+                ConfigValues.ServiceUrl = serviceUrl;
+                Do("tap " + T("devotional_comments_showmore"), "<list of 12>");
+
+                Task.Run(() => service.StopAsync()).Wait();
+                Do("tap play", error);
+                var shown = Do("answer " + T("exception_accept_button_text"));
+                Assert.Contains("icon: play", shown);
+                Assert.DoesNotContain("(loading…)", shown);
+            }
+            finally
+            {
+                ConfigValues.ServiceUrl = TestPhone.ServiceUrl;
+                SQLiteHelper.Folder = folder;
+                Data.Init();
+                Task.Run(() => service.StopAsync()).Wait();
             }
         }
 

@@ -53,6 +53,9 @@ namespace BrilaTra.Tests
         public void TheListLoadsEachPageToTheLastAndAsksForNoMore()
         {
             OpenList();
+            // Text typed in the search box and not searched leaves the list's paging as it is.
+            Do("tap search_icon.png", "(" + T("devotional_search") + ")");
+            Do("type 5 shepherd");
 
             Do("scroll", "<list of 25>");
             var shown = Do("scroll");

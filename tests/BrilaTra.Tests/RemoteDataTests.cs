@@ -103,7 +103,7 @@ namespace BrilaTra.Tests
         {
             TestPhone.Init();
             using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-            var redirect = client.GetAsync($"{TestPhone.ServiceUrl}/login?email={email}&password={password}").Result.Headers.Location.ToString();
+            var redirect = client.GetAsync($"{ConfigValues.ServiceUrl}/login?email={email}&password={password}").Result.Headers.Location.ToString();
             Assert.True(Run(() => Data.Login(redirect.Substring(26))));
         }
     }

@@ -120,7 +120,10 @@ namespace BrilaTra.ViewModels.Views
         }
 
         public void OnBackAction() {
-            ((DevotionalDetailViewModel)DevotionalViewList[CarouselPositon].BindingContext).OnBackAction();
+            // A carousel whose load failed or came back empty has no view to stop.
+            if (DevotionalViewList != null && CarouselPositon < DevotionalViewList.Count) {
+                ((DevotionalDetailViewModel)DevotionalViewList[CarouselPositon].BindingContext).OnBackAction();
+            }
         }
 
         public void OnNotificationReceived() {

@@ -320,6 +320,7 @@ namespace BrilaTra.ViewModels.Views
                         BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
                         BaseSingleton<PageManager>.Instance.GoDevotionalsPage();
                         IsLoading = false;
+                        return;
                     }
                     ActualDevotion = arguments.DevotionId;
                 }
@@ -337,13 +338,15 @@ namespace BrilaTra.ViewModels.Views
                         BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
                         BaseSingleton<PageManager>.Instance.GoDevotionalsPage();
                         IsLoading = false;
+                        return;
                     }
                     ActualDevotion = CarouselDevotionMode.Id;
                 }
 
-                // Devotion must be set by this point; if both sources were absent or the fetch
-                // returned null, this dereference throws and falls into the generic catch below.
-                if (CarouselDevotionMode == null)
+                // A fetch that returned null has ended the load above. With neither source nor an
+                // earlier devotion, Devotion is null: no title is queued, and the IsFavorite read
+                // throws and falls into the generic catch below.
+                if (CarouselDevotionMode == null && Devotion != null)
                     Device.BeginInvokeOnMainThread(() => BaseSingleton<PageManager>.Instance.SetTitle(Devotion.MeditationDateText));
                 IsFavorite = Devotion.IsFavorite;
                 // We are setting the devotional because if it's new the data must be reloaded
@@ -354,6 +357,13 @@ namespace BrilaTra.ViewModels.Views
                     IsLoading = true;
                     ImageUrl = null;
                     HasSupplements = false;
+                    // What the devotion shown before brought is cleared, so a read that fails
+                    // below shows none of it.
+                    Author = null;
+                    AuthorBlogPosts = null;
+                    allComments = null;
+                    Comments = null;
+                    HasComments = false;
                     // Recorded before the extra calls so the next Load can tell whether the
                     // devotion changed.
                     devotion = Devotion;
@@ -503,8 +513,10 @@ namespace BrilaTra.ViewModels.Views
                 if (Devotion != null && !string.IsNullOrEmpty(Comment) && Profile != null)
                 {
                     IsSendCommentLoading = true;
+                    // The text sent is the one shown below, whatever the box holds by then.
+                    var sentComment = Comment;
                     // Sending the coment to the server
-                    await DataManager.Instance.SendComment(Devotion.Id, Comment);
+                    await DataManager.Instance.SendComment(Devotion.Id, sentComment);
 
                     // Pauses one second between sending and updating the list, which is then built
                     // locally instead of reloaded from the server.
@@ -515,7 +527,7 @@ namespace BrilaTra.ViewModels.Views
                     {
                         Image = Profile.Photo,
                         UserName = Profile.FullName,
-                        Body = Comment
+                        Body = sentComment
                     };
                     if(allComments == null)
                     {
@@ -595,11 +607,20 @@ namespace BrilaTra.ViewModels.Views
             {
                 IsLoadMoreCommentsLoading = true;
                 commentPage = commentPage + 1;
-                var comments = await DataManager.Instance.GetComments(Devotion.Id, commentPage);
-                allComments.AddRange(comments);
-                // A new list instance is assigned so that the binding sees a changed reference and
-                // redraws.
-                Device.BeginInvokeOnMainThread(() => Comments = new List<CommentModel>(allComments));
+                try
+                {
+                    var comments = await DataManager.Instance.GetComments(Devotion.Id, commentPage);
+                    allComments.AddRange(comments);
+                    // A new list instance is assigned so that the binding sees a changed reference
+                    // and redraws.
+                    Device.BeginInvokeOnMainThread(() => Comments = new List<CommentModel>(allComments));
+                }
+                catch (Exception e)
+                {
+                    // The page that failed is asked for again on the next tap.
+                    commentPage = commentPage - 1;
+                    BaseSingleton<AlertManager>.Instance.ShowAlert(e is ServerException ? e.Message : Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                }
                 IsLoadMoreCommentsLoading = false;
             }
         }
@@ -658,7 +679,8 @@ namespace BrilaTra.ViewModels.Views
                                 {
                                     // The whole file is buffered into memory before Load, which
                                     // runs inside Task.Run so the copy does not block the UI
-                                    // thread.
+                                    // thread; the response stream is closed once copied.
+                                    using (audioStream)
                                     using (var memoryStream = new MemoryStream())
                                     {
                                         audioStream.CopyTo(memoryStream);
@@ -675,6 +697,8 @@ namespace BrilaTra.ViewModels.Views
                         catch (Exception e)
                         {
                             Console.WriteLine("Error playing audio: " + e.Message);
+                            IsAudioLoading = false;
+                            BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
                         }
                     }
                 }

@@ -207,9 +207,9 @@ namespace BrilaTra.ViewModels.Views
 
         public async void Refresh(BasePageArgs args = null)
         {
-            // The first Refresh performs the full Load; later calls only rebuild the collection
-            // from the items already present.
-            if (isFirsTime)
+            // The first Refresh, and one after a load that brought no list, performs the full
+            // Load; later calls only rebuild the collection from the items already present.
+            if (isFirsTime || DevotionList == null || DevotionList.Count == 0)
             {
                 Load(args);
                 isFirsTime = false;               
@@ -243,39 +243,55 @@ namespace BrilaTra.ViewModels.Views
                 IsLoadingNewElements = true;
                 var devotionals = new List<DevotionModel>();
 
-                // Verifyin if a search is been made to load filter information
-                if (searchFilter != null)
+                try
                 {
-                    // The page count comes from DataManager, presumably set by the last search or
-                    // list request. A page past that count adds nothing, but the counter still
-                    // goes up.
-                    int countPage = DataManager.Instance.GetDevotionalsSearchCountPage();
-                    searchPage = searchPage + 1;
-                    if (searchPage <= countPage)
+                    // Verifyin if a search is been made to load filter information
+                    if (searchFilter != null)
                     {
-                        devotionals = await DataManager.Instance.GetFilterDevotions(searchPage, searchFilter);
+                        // The page count comes from DataManager, presumably set by the last search or
+                        // list request. A page past that count adds nothing, but the counter still
+                        // goes up.
+                        int countPage = DataManager.Instance.GetDevotionalsSearchCountPage();
+                        searchPage = searchPage + 1;
+                        if (searchPage <= countPage)
+                        {
+                            devotionals = await DataManager.Instance.GetFilterDevotions(searchPage, searchFilter);
+                        }
+                    }
+                    else
+                    {
+                        int countPage = DataManager.Instance.GetDevotionalsCountPage();
+                        page = page + 1;
+                        if (page <= countPage)
+                        {
+                            devotionals = await DataManager.Instance.GetDevotions(page);
+                        }
+                    }
+
+                    foreach (var devotional in devotionals)
+                    {
+                        DevotionList.Add(devotional);
+                    }
+
+                    if (searchFilter == null)
+                    {
+                        // The backup is refreshed only when no filter is active, so search results
+                        // never overwrite the unfiltered list.
+                        BackUpDevotionList = new ObservableCollection<DevotionModel>(DevotionList);
                     }
                 }
-                else
+                catch (Exception e)
                 {
-                    int countPage = DataManager.Instance.GetDevotionalsCountPage();
-                    page = page + 1;
-                    if (page <= countPage)
+                    // The page that failed is asked for again on the next scroll.
+                    if (searchFilter != null)
                     {
-                        devotionals = await DataManager.Instance.GetDevotions(page);
+                        searchPage = searchPage - 1;
                     }
-                }
-
-                foreach (var devotional in devotionals)
-                {
-                    DevotionList.Add(devotional);
-                }
-
-                if (searchFilter == null)
-                {
-                    // The backup is refreshed only when no filter is active, so search results
-                    // never overwrite the unfiltered list.
-                    BackUpDevotionList = new ObservableCollection<DevotionModel>(DevotionList);
+                    else
+                    {
+                        page = page - 1;
+                    }
+                    BaseSingleton<AlertManager>.Instance.ShowAlert(e is ServerException ? e.Message : Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
                 }
 
                 IsLoadingNewElements = false;
@@ -320,7 +336,14 @@ namespace BrilaTra.ViewModels.Views
                         searchFilter = Filter;
                     }                    
                 }
-                catch { }
+                catch (ServerException e)
+                {
+                    BaseSingleton<AlertManager>.Instance.ShowAlert(e.Message, Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                }
+                catch (Exception)
+                {
+                    BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                }
                 IsLoading = false;
                 // A failed or null search keeps the previous list and EmptyData reflects it.
                 EmptyData = DevotionList == null || DevotionList.Count == 0;
