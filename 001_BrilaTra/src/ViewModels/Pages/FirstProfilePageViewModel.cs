@@ -116,9 +116,14 @@ namespace BrilaTra.ViewModels.Pages
                 DependencyService.Get<IPictureService>().TakePhoto((s, e) =>
                 {
                     byte[] csResults = (byte[])s;
-                    System.IO.Stream stream = new System.IO.MemoryStream(csResults);
+                    // A null array: the picture could not be read.
+                    if (csResults == null)
+                    {
+                        return;
+                    }
+                    // Each read of the source gets a stream of its own.
                     Photo = ImageSource.FromStream(() => {
-                        return stream;
+                        return new System.IO.MemoryStream(csResults);
                     });
                     NewProfileImage = "data:image/jpg;base64," + System.Convert.ToBase64String(csResults, 0, csResults.Length);
 
@@ -129,10 +134,13 @@ namespace BrilaTra.ViewModels.Pages
                 DependencyService.Get<IPictureService>().ChoosePhotoFromGallery((s, e) =>
                 {
                     byte[] csResults = (byte[])s;
-                    System.IO.Stream stream = new System.IO.MemoryStream(csResults);
+                    if (csResults == null)
+                    {
+                        return;
+                    }
 
                     Photo = ImageSource.FromStream(() => {
-                        return stream;
+                        return new System.IO.MemoryStream(csResults);
                     });
 
                     NewProfileImage = "data:image/jpg;base64," + System.Convert.ToBase64String(csResults, 0, csResults.Length);
@@ -175,7 +183,13 @@ namespace BrilaTra.ViewModels.Pages
                             return;
                         }
                     }
-                    catch { }
+                    catch (Exception)
+                    {
+                        // Without the check the name may be taken, so nothing is saved.
+                        BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                        IsSavingData = false;
+                        return;
+                    }
 
                     var result = await BaseSingleton<DataManager>.Instance.SaveProfileChanges(NewProfileImage, Name, serverLanguage);
 

@@ -150,6 +150,7 @@ namespace BrilaTra.ViewModels.Views
         async void DoUpdateBookmark(object sender, EventArgs e)
         {
             BookmarkModel result = null;
+            var saved = false;
             IsSavingData = true;
             try
             {
@@ -159,7 +160,8 @@ namespace BrilaTra.ViewModels.Views
                     // The edited copy takes the current bookmark's id so the update targets the
                     // same record.
                     result.Id = Bookmark.Id;
-                    if (await BaseSingleton<DataManager>.Instance.UpdateBookmark(result))
+                    saved = await BaseSingleton<DataManager>.Instance.UpdateBookmark(result);
+                    if (saved)
                     {
                         BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["bookmarkdetail_updatemessage_text"], Resources["bookmarkdetail_updatemessage_title"], Resources["exception_accept_button_text"], null);
                     }
@@ -169,12 +171,19 @@ namespace BrilaTra.ViewModels.Views
             {
                 BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"], null);
             }
-            // The view takes the edited values even when the update returns false or throws, so
-            // the screen can show a note that was not saved.
+            // The view takes the edited values only once the update is saved; otherwise the
+            // bookmark, which the pop-up edited in place, gets back the note shown.
             if (result != null)
             {
-                Bookmark = result;
-                Note = result.Note;
+                if (saved)
+                {
+                    Bookmark = result;
+                    Note = result.Note;
+                }
+                else
+                {
+                    result.Note = Note;
+                }
             }
             IsSavingData = false;
         }

@@ -57,6 +57,13 @@ namespace BrilaTra.ViewModels.Views
 			IsLoading = true;
 			try {
 				var profile = await BaseSingleton<DataManager>.Instance.GetProfile();
+				// Without a profile the empty state shows, and none of its fields are read.
+				EmptyData = profile == null;
+				if (EmptyData)
+				{
+					IsLoading = false;
+					return;
+				}
                 // Subscribed mode is switched from HasSubcriptions before any fields are filled,
                 // and it is separate from ValidSubscription, which drives the screen.
                 BaseSingleton<PageManager>.Instance.ChangeSubscriptedMode(profile.HasSubcriptions);
@@ -97,8 +104,6 @@ namespace BrilaTra.ViewModels.Views
                             Subscription.Since.ToString("MMMM yyyy").ToLower()), currentDate);
                     }
                 }
-				// This is set only after the profile fields are read above.
-				EmptyData = profile == null;
 			}
 			catch (ServerException exception)
 			{

@@ -127,21 +127,25 @@ namespace BrilaTra.ViewModels.Views
                 // If the sheet is cancelled, neither label matches and nothing happens. Any
                 // exception here, including a null option, is caught below.
                 if (option.Equals(Resources["first_profile_get_photo_camera"])) {
-                    // The callback receives the image as a byte[] in the sender argument. The
-                    // lambda captures the MemoryStream, so every call to the FromStream factory
-                    // returns that same stream. NewProfileImage stays unchanged, null after Load,
-                    // unless a photo is picked, and it is sent as-is to SaveProfileChanges.
+                    // The callback receives the image as a byte[] in the sender argument, null when
+                    // the picture could not be read. Every call to the FromStream factory gets a
+                    // stream of its own. NewProfileImage stays unchanged, null after Load, unless a
+                    // photo is picked, and it is sent as-is to SaveProfileChanges.
                     DependencyService.Get<IPictureService>().TakePhoto((s, e) => {
                         var photo = (byte[])s;
-                        var stream = new MemoryStream(photo);
-                        Photo = ImageSource.FromStream(() => stream);
+                        if (photo == null) {
+                            return;
+                        }
+                        Photo = ImageSource.FromStream(() => new MemoryStream(photo));
                         NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(photo, 0, photo.Length);
                     });
                 } else if (option.Equals(Resources["first_profile_get_photo_gallery"])) {
                     DependencyService.Get<IPictureService>().ChoosePhotoFromGallery((s, e) => {
                         var photo = (byte[])s;
-                        var stream = new MemoryStream(photo);
-                        Photo = ImageSource.FromStream(() => stream);
+                        if (photo == null) {
+                            return;
+                        }
+                        Photo = ImageSource.FromStream(() => new MemoryStream(photo));
                         NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(photo, 0, photo.Length);
                     });
                 }
@@ -190,8 +194,6 @@ namespace BrilaTra.ViewModels.Views
                     if (!ProfileName.Equals(Profile.ProfileName)) {
 						try
 						{
-							// If verification throws, the empty catch lets the save go ahead
-							// without the check.
 							var userExist = await BaseSingleton<DataManager>.Instance.VerifyUserName(ProfileName);
 							if (userExist)
 							{
@@ -202,7 +204,13 @@ namespace BrilaTra.ViewModels.Views
                       			return;
 							}
 						}
-						catch {}
+						catch (Exception)
+						{
+							// Without the check the name may be taken, so nothing is saved.
+							BaseSingleton<AlertManager>.Instance.ShowAlert(this.Resources["exception_message"], this.Resources["exception_error_title"], this.Resources["exception_accept_button_text"]);
+							this.IsSavingData = false;
+							return;
+						}
                     }
 
 					// Profile changes
