@@ -24,11 +24,12 @@ namespace BrilaTra.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            // Only captured on the first attachment; a later element swap keeps the old reference.
-            if (e.OldElement == null)
+            // A detached renderer has no label to space; a reused one takes its new label.
+            if (e.NewElement == null)
             {
-                LineSpacingLabel = (LineSpacingLabel)Element;
+                return;
             }
+            LineSpacingLabel = (LineSpacingLabel)Element;
 
             double lineSpacing = LineSpacingLabel.LineSpacing;
             // Extra spacing 1 plus multiplier; e.g. LineSpacing 1.5 gives 1.5 times normal line

@@ -22,11 +22,14 @@ namespace BrilaTra.Droid.Renderers
         }
 
         /// <summary>
-        /// Control can be null here if the renderer never got a native view.
+        /// Control is null here if the renderer never got a native view.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            Control.CheckedChange -= OnCheckedChange;
+            if (Control != null)
+            {
+                Control.CheckedChange -= OnCheckedChange;
+            }
             base.Dispose(disposing);
         }
 
@@ -34,7 +37,8 @@ namespace BrilaTra.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            if (Control != null)
+            // A detached renderer has no new element to follow.
+            if (Control != null && e.NewElement != null)
             {
                 // Kept so native toggles can write back to the Forms switch.
                 OriginElement = e.NewElement;
@@ -56,7 +60,8 @@ namespace BrilaTra.Droid.Renderers
                 }
 
 
-                // Subscribes on every element change; only Dispose removes the handler.
+                // Subscribed once however often the element changes; Dispose removes the handler.
+                Control.CheckedChange -= OnCheckedChange;
                 Control.CheckedChange += OnCheckedChange;
 
             }

@@ -49,12 +49,14 @@ namespace BrilaTra.Droid.Services
             Java.IO.File file = null;
             try
             {
-                // If the file cannot be created, no camera is launched and the callback is never
-                // invoked.
+                // If the file cannot be created, no camera is launched and the callback gets null.
                 file = CreateFile();
                 currentPhotoPath = file.AbsolutePath;
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                onResult(null, EventArgs.Empty);
+            }
             if (file != null)
             {
                 // The camera writes into this content URI, not back through the result intent.
@@ -116,9 +118,10 @@ namespace BrilaTra.Droid.Services
             {
                 orientation = cursor.GetInt(cursor.GetColumnIndex(projection[0]));
             }
+            cursor?.Close();
             Matrix matrix = new Matrix();
-            // A value of -1 is passed to PreRotate as a one-degree turn.
-            if (orientation != 0)
+            // Only a known turn rotates; -1 leaves the picture as it is.
+            if (orientation > 0)
             {
                 matrix.PreRotate(orientation);
             }
