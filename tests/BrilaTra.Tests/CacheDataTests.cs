@@ -22,6 +22,8 @@ namespace BrilaTra.Tests
     {
         static DataManager Data => Service.Data;
 
+        static string T(string key) => BaseSingleton<LocalizedResources>.Instance[key];
+
         public CacheDataTests() => Service.SignIn("reader@brilatra.test", "reader");
 
         [Fact]
@@ -69,7 +71,7 @@ namespace BrilaTra.Tests
         [Fact]
         public void WhatWasNeverReadFailsWithTheAlertAndCanBeTriedAgain()
         {
-            static string T(string key) => BaseSingleton<LocalizedResources>.Instance[key];
+            var offline = "http://127.0.0.1:9";
             var folder = SQLiteHelper.Folder;
             // A service of its own, whose files stop with it (started off the main loop, which
             // nothing runs while this thread waits).
@@ -82,7 +84,7 @@ namespace BrilaTra.Tests
                 ConfigValues.ServiceUrl = serviceUrl;
                 Data.Init();
                 Service.SignIn("reader@brilatra.test", "reader");
-                ConfigValues.ServiceUrl = "http://127.0.0.1:9";
+                ConfigValues.ServiceUrl = offline;
                 Phone.Start();
                 var error = "** alert: " + T("exception_error_title") + " — " + T("exception_message");
                 Assert.True(Phone.Loop.RunUntil(() => Phone.Alert != null));
@@ -94,14 +96,14 @@ namespace BrilaTra.Tests
                 Phone.Start();
                 Phone.Loop.RunUntil(() => new Screen().Draw().Contains("I Shall Not Want"));
                 Do("back", "<list of 20>");
-                ConfigValues.ServiceUrl = "http://127.0.0.1:9";
+                ConfigValues.ServiceUrl = offline;
                 Do("scroll", error);
                 Do("answer " + T("exception_accept_button_text"));
                 ConfigValues.ServiceUrl = serviceUrl;
                 Do("scroll", "<list of 25>");
 
                 Do("select I Shall Not Want", "<list of 10>");
-                ConfigValues.ServiceUrl = "http://127.0.0.1:9";
+                ConfigValues.ServiceUrl = offline;
                 Do("tap " + T("devotional_comments_showmore"), error);
                 Do("answer " + T("exception_accept_button_text"));
                 ConfigValues.ServiceUrl = serviceUrl;
