@@ -115,17 +115,17 @@ namespace BrilaTra.ViewModels.Pages
             {
                 DependencyService.Get<IPictureService>().TakePhoto((s, e) =>
                 {
-                    byte[] csResults = (byte[])s;
+                    byte[] photo = (byte[])s;
                     // A null array: the picture could not be read.
-                    if (csResults == null)
+                    if (photo == null)
                     {
                         return;
                     }
                     // Each read of the source gets a stream of its own.
                     Photo = ImageSource.FromStream(() => {
-                        return new System.IO.MemoryStream(csResults);
+                        return new System.IO.MemoryStream(photo);
                     });
-                    NewProfileImage = "data:image/jpg;base64," + System.Convert.ToBase64String(csResults, 0, csResults.Length);
+                    NewProfileImage = "data:image/jpg;base64," + System.Convert.ToBase64String(photo, 0, photo.Length);
 
                 });
             }
@@ -133,17 +133,17 @@ namespace BrilaTra.ViewModels.Pages
             {
                 DependencyService.Get<IPictureService>().ChoosePhotoFromGallery((s, e) =>
                 {
-                    byte[] csResults = (byte[])s;
-                    if (csResults == null)
+                    byte[] photo = (byte[])s;
+                    if (photo == null)
                     {
                         return;
                     }
 
                     Photo = ImageSource.FromStream(() => {
-                        return new System.IO.MemoryStream(csResults);
+                        return new System.IO.MemoryStream(photo);
                     });
 
-                    NewProfileImage = "data:image/jpg;base64," + System.Convert.ToBase64String(csResults, 0, csResults.Length);
+                    NewProfileImage = "data:image/jpg;base64," + System.Convert.ToBase64String(photo, 0, photo.Length);
                 });
             }
         }

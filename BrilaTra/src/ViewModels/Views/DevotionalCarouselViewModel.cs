@@ -91,14 +91,13 @@ namespace BrilaTra.ViewModels.Views
                 if (arguments != null && arguments.DevotionPositionList != 0) {
                     if (DevotionalViewList != null) {
                         // Counts how many views are missing to reach the requested position. With
-                        // 20 loaded and position 45, num is -26, giving ceil(26/20) = 2 extra
-                        // loads, which assumes 20 devotionals per page.
-                        int num = DevotionalViewList.Count - (arguments.DevotionPositionList + 1);
-                        if (num < 0) {
-                            double div = (-1 * num) / 20D;
-                            int number = (int)Math.Ceiling(div);
-                            if (number > 0) {
-                                for (int i = 0; i < number; i++) {
+                        // 20 loaded and position 45, viewsAfterPosition is -26, giving ceil(26/20) = 2
+                        // extra loads, which assumes 20 devotionals per page.
+                        int viewsAfterPosition = DevotionalViewList.Count - (arguments.DevotionPositionList + 1);
+                        if (viewsAfterPosition < 0) {
+                            int missingPages = (int)Math.Ceiling(-viewsAfterPosition / 20D);
+                            if (missingPages > 0) {
+                                for (int i = 0; i < missingPages; i++) {
                                     await LoadMoreElements();
                                 }
                             }
@@ -144,7 +143,7 @@ namespace BrilaTra.ViewModels.Views
             if (DevotionalViewList != null) {
                 // The header shows the date of the devotion on screen, whichever load ends last.
                 if (CarouselPositon < DevotionalViewList.Count)
-                    Device.BeginInvokeOnMainThread(() => BaseSingleton<PageManager>.Instance.SetTitle(((DevotionalDetailViewModel)DevotionalViewList[CarouselPositon].BindingContext).CarouselDevotionMode.MeditationDateText));
+                    Device.BeginInvokeOnMainThread(() => BaseSingleton<PageManager>.Instance.SetTitle(((DevotionalDetailViewModel)DevotionalViewList[CarouselPositon].BindingContext).CarouselDevotion.MeditationDateText));
                 // Loads the current view and the next two; indexes beyond the end throw and are
                 // ignored by the empty catch.
                 for (int i = CarouselPositon; i < CarouselPositon + 3; i++) {

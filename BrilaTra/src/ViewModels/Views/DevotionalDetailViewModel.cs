@@ -34,15 +34,15 @@ namespace BrilaTra.ViewModels.Views
         private int commentPage;
         private ISimpleAudioPlayer _player;
         private bool isAudioPause;
-        public DevotionModel CarouselDevotionMode;
+        public DevotionModel CarouselDevotion;
 
-        public DevotionModel devotion;
+        public DevotionModel loadedDevotion;
 
         public DevotionalDetailViewModel(DevotionModel devotional = null)
         {
             // Kept so Load can fetch the full devotion by id when the page is opened from the
             // carousel rather than from push arguments.
-            CarouselDevotionMode = devotional;
+            CarouselDevotion = devotional;
             Resources = BaseSingleton<LocalizedResources>.Instance;
             // Starts in the loading state only when a devotion was passed in, so the spinner shows
             // before Load runs.
@@ -303,7 +303,7 @@ namespace BrilaTra.ViewModels.Views
                 IsSendCommentLoading = false;
                 // Id of the devotion asked for on this call; stays empty when neither push
                 // arguments nor carousel data are present.
-                string ActualDevotion = "";
+                string currentDevotionId = "";
                 var arguments = (PageArgs)args;
                 // Push arguments take precedence over the carousel devotion when both are present.
                 if (arguments != null && !string.IsNullOrEmpty(arguments.DevotionId))
@@ -322,13 +322,13 @@ namespace BrilaTra.ViewModels.Views
                         IsLoading = false;
                         return;
                     }
-                    ActualDevotion = arguments.DevotionId;
+                    currentDevotionId = arguments.DevotionId;
                 }
-                else if (CarouselDevotionMode != null)
+                else if (CarouselDevotion != null)
                 {
                     // Getting the devotion from the server with the carousel data
                     IsLoading = true;
-                    var devotion = await DataManager.Instance.GetDevotion(CarouselDevotionMode.Id);
+                    var devotion = await DataManager.Instance.GetDevotion(CarouselDevotion.Id);
                     if (devotion != null)
                     {
                         Devotion = devotion;
@@ -340,17 +340,17 @@ namespace BrilaTra.ViewModels.Views
                         IsLoading = false;
                         return;
                     }
-                    ActualDevotion = CarouselDevotionMode.Id;
+                    currentDevotionId = CarouselDevotion.Id;
                 }
 
                 // A fetch that returned null has ended the load above. With neither source nor an
                 // earlier devotion, Devotion is null: no title is queued, and the IsFavorite read
                 // throws and falls into the generic catch below.
-                if (CarouselDevotionMode == null && Devotion != null)
+                if (CarouselDevotion == null && Devotion != null)
                     Device.BeginInvokeOnMainThread(() => BaseSingleton<PageManager>.Instance.SetTitle(Devotion.MeditationDateText));
                 IsFavorite = Devotion.IsFavorite;
                 // We are setting the devotional because if it's new the data must be reloaded
-                if (devotion == null || !devotion.Id.Equals(ActualDevotion))
+                if (loadedDevotion == null || !loadedDevotion.Id.Equals(currentDevotionId))
                 {
                     Comment = "";
                     EmptyData = false;
@@ -366,7 +366,7 @@ namespace BrilaTra.ViewModels.Views
                     HasComments = false;
                     // Recorded before the extra calls so the next Load can tell whether the
                     // devotion changed.
-                    devotion = Devotion;
+                    loadedDevotion = Devotion;
                     HasAudio = Devotion.AudioUrl != null && !string.IsNullOrEmpty(Devotion.AudioUrl);
                     // Going through the setter also rebuilds CommentCountText, e.g. 1 gives "1 "
                     // plus comment_title and 3 gives "3 " plus comments_title.

@@ -75,7 +75,7 @@ namespace BrilaTra.ViewModels.Views
                 if (subscription != null)
                 {
                     Subscription = subscription;
-                    var currentDate = "";
+                    var untilText = "";
                     // The renewal wording is used only for auto-renewing paid plans. A trial
                     // always gets the expiry wording, even if AutoRenew is set.
                     if (Subscription.AutoRenew && !Subscription.IsTrial)
@@ -83,25 +83,25 @@ namespace BrilaTra.ViewModels.Views
                         // The date is lowercased and then title-cased in the current culture, so a
                         // month name that the culture writes in lowercase shows capitalised, for
                         // example "marzo" becomes "Marzo".
-                        currentDate = String.Format(Resources["profile_subscription_renew_label_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(
+                        untilText = String.Format(Resources["profile_subscription_renew_label_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(
                             Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
                     }
                     else
                     {
-                        currentDate = String.Format(Resources["profile_subscription_expiredate_label_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(
+                        untilText = String.Format(Resources["profile_subscription_expiredate_label_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(
                             Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
                     }
                     if (Subscription.IsTrial)
                     {
-                        // Since shows only month and year. currentDate, the renew or expiry
+                        // Since shows only month and year. untilText, the renew or expiry
                         // sentence, fills the second placeholder of the resource string.
                         SubscriptionLengthReminder = String.Format(Resources["profile_trialsubscriptions_label_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(
-                            Subscription.Since.ToString("MMMM yyyy").ToLower()), currentDate);
+                            Subscription.Since.ToString("MMMM yyyy").ToLower()), untilText);
                     }
                     else
                     {
                         SubscriptionLengthReminder = String.Format(Resources["profile_subscriptions_label_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(
-                            Subscription.Since.ToString("MMMM yyyy").ToLower()), currentDate);
+                            Subscription.Since.ToString("MMMM yyyy").ToLower()), untilText);
                     }
                 }
 			}
