@@ -36,15 +36,15 @@ namespace BrilaTra.Resources
         /// </summary>
         public void ChangeCulture(string culture)
         {
-            var newCc = new CultureInfo(culture);
+            var newCulture = new CultureInfo(culture);
 
-            CultureInfo.DefaultThreadCurrentCulture = newCc;
-            CultureInfo.DefaultThreadCurrentUICulture = newCc;
+            CultureInfo.DefaultThreadCurrentCulture = newCulture;
+            CultureInfo.DefaultThreadCurrentUICulture = newCulture;
         }
 
-        private void OnCultureChanged(object s, string ccm)
+        private void OnCultureChanged(object s, string culture)
         {
-            CurrentCultureInfo = new CultureInfo(ccm);
+            CurrentCultureInfo = new CultureInfo(culture);
 
             // "Item" is the name Xamarin.Forms bindings use for the indexer, so this refreshes
             // every binding to this[key] at once.

@@ -17,19 +17,19 @@ namespace BrilaTra.Views.PopUpViews
             // The loader's IsLoading bindings resolve against this view model.
             popup.BindingContext = new BookmarkPopUpViewModel();
 
-            var startTopMargin = 0f;
+            var margin = 0f;
 
             // Adds 20 to the top margin only when the device service reports an iPhone X style
             // screen, so the close button and name stay clear of the notch; other devices keep the
-            // top at startTopMargin.
+            // top at margin.
             var hasBarSafeInset = BaseSingleton<DeviceService>.Instance.IsIphoneX();
 
-            var androidTopMargin = startTopMargin + 20;
+            var androidBottomMargin = margin + 20;
 
-            // Only Android gets a bottom margin, 20 (startTopMargin + 20).
-            var bottomMargin = Device.RuntimePlatform == Device.Android ? androidTopMargin : startTopMargin;
+            // Only Android gets a bottom margin, 20 (margin + 20).
+            var bottomMargin = Device.RuntimePlatform == Device.Android ? androidBottomMargin : margin;
             
-            root.Margin = new Thickness(startTopMargin, startTopMargin + (hasBarSafeInset ? 20 : 0), startTopMargin, bottomMargin);
+            root.Margin = new Thickness(margin, margin + (hasBarSafeInset ? 20 : 0), margin, bottomMargin);
 
             AuthorNameLabel.Text = author.Name;
             AuthorDescriptionLabel.Text = author.FormattedBioText;

@@ -35,8 +35,8 @@ namespace BrilaTra.Views.PopUpViews
 
             RootFrame.Margin = new Thickness(margin, marginTop, margin, marginBottom);
 
-            var ccService = DependencyService.Get<IClearCookiesService>();
-            ccService.Clear();
+            var clearCookiesService = DependencyService.Get<IClearCookiesService>();
+            clearCookiesService.Clear();
 
             webView.Source = ConfigValues.RegistrationUrl;
             KeyboardService.Instance.SetEvent(KeyboardToggle);
