@@ -132,17 +132,17 @@ namespace BrilaTra.ViewModels.Views
                                 break;
                         }
 
-                        var interval1 = "";
+                        var untilText = "";
                         if (Subscription.AutoRenew)
                         {
-                            interval1 = string.Format(Resources["subscription_subscription_renew_label_text"], CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
+                            untilText = string.Format(Resources["subscription_subscription_renew_label_text"], CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
                         }
                         else
                         {
-                            interval1 = string.Format(Resources["subscription_subscription_expiredate_label_text"], CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
+                            untilText = string.Format(Resources["subscription_subscription_expiredate_label_text"], CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
                         }
 
-                        SubscriptionLengthReminder = string.Format(Resources["subscription_subscriptions_label_text"], interval, interval1);
+                        SubscriptionLengthReminder = string.Format(Resources["subscription_subscriptions_label_text"], interval, untilText);
                     }
                 }
 
