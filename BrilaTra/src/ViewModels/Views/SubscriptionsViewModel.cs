@@ -21,7 +21,6 @@ namespace BrilaTra.ViewModels.Views
 {
     public class SubscriptionsViewModel : BaseViewModel, IViewModel
     {
-        string result;
         public LocalizedResources Resources { get; private set; }
 
 

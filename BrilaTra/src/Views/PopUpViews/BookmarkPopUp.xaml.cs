@@ -15,7 +15,6 @@ namespace BrilaTra.Views.PopUpViews
     {
 
         BookmarkModel Model;
-        string devotionId;
         float margin;
         float marginBottom;
 
@@ -30,7 +29,6 @@ namespace BrilaTra.Views.PopUpViews
             marginBottom += 30;
             RootFrame.Margin = new Thickness(margin, margin + 30, margin, marginBottom);
             BaseSingleton<KeyboardService>.Instance.SetEvent(new EventHandler(KeyboardToggle));
-            devotionId = Model.DevotionId;
             editor.Text = (!string.IsNullOrEmpty(Model.Note)) ? Model.Note : "";
         }
 
