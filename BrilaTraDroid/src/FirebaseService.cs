@@ -29,13 +29,13 @@ namespace BrilaTra.Droid
             CreateNotification(message, true);
         }
 
-        public override void OnNewToken(string p0)
+        public override void OnNewToken(string token)
         {
-            base.OnNewToken(p0);
+            base.OnNewToken(token);
             // Cached so TokenService can answer later callers without waiting for a refresh.
-            MainActivity.TOKEN = p0;
-            OnCreateToken?.Invoke(p0, EventArgs.Empty);
-            Console.WriteLine($"FIREBASE => Token_Refresh: {p0}");
+            MainActivity.TOKEN = token;
+            OnCreateToken?.Invoke(token, EventArgs.Empty);
+            Console.WriteLine($"FIREBASE => Token_Refresh: {token}");
         }
 
         public void CreateNotification(RemoteMessage message, bool openNew)

@@ -34,7 +34,7 @@ namespace BrilaTra.Droid.Renderers
             double lineSpacing = LineSpacingLabel.LineSpacing;
             // Extra spacing 1 plus multiplier; e.g. LineSpacing 1.5 gives 1.5 times normal line
             // height.
-            Control.SetLineSpacing((float)1, (float)lineSpacing);
+            Control.SetLineSpacing(1, (float)lineSpacing);
 
             // Re-measures so the new line height takes effect.
             UpdateLayout();

@@ -91,10 +91,10 @@ namespace BrilaTra.Droid.Services
                     using (var stream = new MemoryStream())
                     {
                         var bmpOutput = MediaStore.Images.Media.GetBitmap(MainActivity.Context.ContentResolver, data.Data);
-                        var bmList = RotateBitmap(data.Data, bmpOutput);
-                        bmList.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 60, stream);
-                        byte[] bArray = stream.ToArray();
-                        resultFromGalleryEventHandler(bArray, EventArgs.Empty);
+                        var rotateBmp = RotateBitmap(data.Data, bmpOutput);
+                        rotateBmp.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 60, stream);
+                        byte[] byteArray = stream.ToArray();
+                        resultFromGalleryEventHandler(byteArray, EventArgs.Empty);
                     }
                 }
                 catch (Exception)
@@ -209,8 +209,7 @@ namespace BrilaTra.Droid.Services
             var storageDir = MainActivity.Context.GetExternalFilesDir(Android.OS.Environment.DirectoryPictures);
             // Creates a uniquely named file such as tur123.jpg in the app's external Pictures
             // folder.
-            var file = Java.IO.File.CreateTempFile("tur", ".jpg", storageDir);
-            return file;
+            return Java.IO.File.CreateTempFile("tur", ".jpg", storageDir);
         }
     }
 }
