@@ -21,7 +21,7 @@ namespace BrilaTra.Views.PopUpViews
 
             // Adds 20 to the top margin only when the device service reports an iPhone X style
             // screen, so the close button and name stay clear of the notch; other devices keep the
-            // top at margin.
+            // plain margin at the top.
             var hasBarSafeInset = BaseSingleton<DeviceService>.Instance.IsIphoneX();
 
             var androidBottomMargin = margin + 20;
